@@ -157,7 +157,8 @@ namespace UnityEngine.Networking
                 var address = Resolve(url);
                 if (address.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
                 {
-                    var path = new Uri(address).LocalPath;
+                    // "file:///" + an absolute POSIX path gives four slashes, which the engine accepts
+                    var path = "/" + Uri.UnescapeDataString(address.Substring(5)).TrimStart('/');
                     Finish(200, new Dictionary<string, string>(), File.ReadAllBytes(path));
                     return;
                 }

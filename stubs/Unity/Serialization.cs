@@ -138,7 +138,6 @@ namespace UnityEngine
         private static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name, true) { layer = source.layer, tag = source.tag };
-            if (!source.activeSelf) copy.SetActive(false);
             map[source] = copy;
             foreach (var c in source.components)
             {
@@ -148,6 +147,7 @@ namespace UnityEngine
                 map[c] = clone;
                 if (c is Behaviour b) ((Behaviour)clone).enabled = b.enabled;
             }
+            if (!source.activeSelf) copy.SetActive(false);
             var st = source.transform;
             var ct = copy.transform;
             ct.localPosition = st.localPosition;

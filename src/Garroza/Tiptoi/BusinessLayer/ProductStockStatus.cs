@@ -124,7 +124,7 @@ namespace Garroza.Tiptoi.BusinessLayer
 			var result = new ProductStockStatus
 			{
 				_productId = skeleton.productId,
-				_availabilityDescription = skeleton.availability,
+				_availabilityDescription = skeleton.availabilityDescription,
 				_availability = availability,
 				_prices = new Dictionary<PriceLocale, string>
 				{

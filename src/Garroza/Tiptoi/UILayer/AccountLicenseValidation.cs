@@ -1,6 +1,5 @@
 using System;
 using Garroza.Tiptoi.BusinessLayer;
-using Garroza.Tiptoi.BusinessLayer.ApiLayer;
 using Garroza.Tiptoi.Common;
 
 namespace Garroza.Tiptoi.UILayer

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Attributo.Weaving;
-using SolbeVan.Fenvitia.Messaging;
 using SolbeVan.Fenvitia.Utilito.ExtensionMethods;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Garroza.Tiptoi.Common;
-using Garroza.Tiptoi.ManagerSystem;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -123,7 +123,7 @@ namespace Garroza.Tiptoi.UILayer {
 
       // Other sorting kinds fall through and keep filter order.
       switch (sortingKind) {
-        case ProductSortingKind.ReleaseDate:
+        case ProductSortingKind.Newest:
           SortNewestDescending(ref setToSort);
           break;
         case ProductSortingKind.Alphabetical:

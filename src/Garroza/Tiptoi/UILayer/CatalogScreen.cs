@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Garroza.Tiptoi.BusinessLayer;
 using Garroza.Tiptoi.Common;
-using Garroza.Tiptoi.UILayer.ControllerLayer;
 using SolbeVan.Fenvitia.Attributo;
 using SolbeVan.Fenvitia.Utilito;
 using SolbeVan.Fenvitia.Utilito.ExtensionMethods;

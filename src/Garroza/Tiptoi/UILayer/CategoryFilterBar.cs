@@ -18,15 +18,15 @@ namespace Garroza.Tiptoi.UILayer
 		private const float BUTTON_HORIZONTAL_PADDING = 15f;
 		private const float STEPPER_MARGIN = 0.05f;
 
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private GameObject _categoryFilterButtonPrefab;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private RectTransform _scrollViewRect;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private RectTransform _scrollContentRect;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private Button _stepLeftButton;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private Button _stepRightButton;
 
 		public string localizedCategoryAll;

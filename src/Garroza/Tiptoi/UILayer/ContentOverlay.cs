@@ -4,8 +4,6 @@ namespace Garroza.Tiptoi.UILayer
     using System.Collections;
     using System.Collections.Generic;
     using Garroza.Tiptoi.BusinessLayer;
-    using Garroza.Tiptoi.Localization;
-    using Garroza.Tiptoi.Settings;
     using UnityEngine;
     using UnityEngine.UI;
     using SolbeVan.Fenvitia.Attributo;

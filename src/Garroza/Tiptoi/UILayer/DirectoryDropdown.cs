@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Attributo.Weaving;
-using SolbeVan.Fenvitia.Messaging;
 using SolbeVan.Fenvitia.Utilito.ExtensionMethods;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using UnityEngine;

@@ -23,53 +23,53 @@ namespace Garroza.Tiptoi.UILayer
     {
         #region Data
 
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         TipToiTextMesh _headlineTextMesh;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         TipToiTextMesh _infoTextMesh;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _welcomeRegion;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _searchbarRegion;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _marketingModuleRegion;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _searchResultsFilterRegion;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _searchResultsProductRegion;
-        [InjectedComponent(manual : true)]
+        [InjectedComponent(editable : true)]
         [SerializeField]
         RectTransform _productDetailOverlayRegion;
 
-        [InjectedComponent(manual: true)]
+        [InjectedComponent(editable: true)]
         [SerializeField]
         [Space]
         Animator _animator;
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         AnimationClip _showHomeAnimationClip;
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         AnimationClip _showSearchResultsAnimationClip;
 
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         [Space]
         GameObject _marketingModulePrefab;
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         GameObject _searchbarPrefab;
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         GameObject _categoryFilterBarPrefab;
-        [InjectedAsset(manual: true)]
+        [InjectedAsset(editable: true)]
         [SerializeField]
         GameObject _searchResultsGridPrefab;
 
@@ -86,7 +86,7 @@ namespace Garroza.Tiptoi.UILayer
         const float SEARCHRESULTS_SEARCHBAR_REGION_POS_Y = -20f;
 
         [SerializeField]
-        [Inline(inhibited : false)]
+        [Inline(editable : true)]
         DownloadScreenState _state;
         /// <summary>
         /// This is present from SetState until OnStateTransitionComplete. The layout code checks it
@@ -111,10 +111,10 @@ namespace Garroza.Tiptoi.UILayer
         /// range is set by the clips.
         /// </summary>
         [SerializeField]
-        [AnimatableRanged(inhibited : false)]
+        [AnimatableRanged(editable : true)]
         public float animationProgressParam = 0f;
         [SerializeField]
-        [Inline(inhibited : true)]
+        [Inline(editable : false)]
         AnimationCurve _animationCurve = null;
 
         #endregion

@@ -1,6 +1,5 @@
 using Garroza.Tiptoi;
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 using UnityEngine;
 using UnityEngine.UI;
 

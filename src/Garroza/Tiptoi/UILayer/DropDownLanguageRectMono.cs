@@ -1,5 +1,4 @@
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Utilito.System;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using UnityEngine;
 using UnityEngine.UI;

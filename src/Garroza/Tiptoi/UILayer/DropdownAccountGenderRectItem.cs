@@ -1,7 +1,6 @@
 using UnityEngine;
 using SolbeVan.Fenvitia.Attributo;
 using UnityEngine.UI;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 using Garroza.Tiptoi;
 
 namespace Garroza.Tiptoi.UILayer

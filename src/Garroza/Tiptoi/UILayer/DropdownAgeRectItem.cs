@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 
 namespace Garroza.Tiptoi.UILayer
 {

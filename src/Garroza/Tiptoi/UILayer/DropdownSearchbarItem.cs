@@ -1,5 +1,4 @@
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Garroza.Tiptoi.BusinessLayer;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using UnityEngine;
 

@@ -27,7 +27,7 @@ namespace Garroza.Tiptoi.UILayer
             }
         }
 
-        public void SetItemSelected(string stateId, bool selected)
+        public void SetItemSelected(string stateId, bool selected = true)
         {
             // Marks every row whose id matches, so duplicate ids are all marked. Other rows are
             // left unchanged.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Garroza.Tiptoi.API;
 using System.IO;
 

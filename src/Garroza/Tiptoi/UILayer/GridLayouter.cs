@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 using SolbeVan.Fenvitia.Utilito.ExtensionMethods;
 
 namespace Garroza.Tiptoi.UILayer

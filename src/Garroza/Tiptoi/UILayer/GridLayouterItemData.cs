@@ -1,6 +1,5 @@
 using SolbeVan.Fenvitia;
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 
 namespace Garroza.Tiptoi.UILayer
 {

@@ -1,7 +1,6 @@
 using SolbeVan.Fenvitia;
 using SolbeVan.Fenvitia.Attributo;
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 
 namespace Garroza.Tiptoi.UILayer
 {

@@ -1,7 +1,6 @@
 using Garroza.Tiptoi.BusinessLayer;
 using SolbeVan.Fenvitia.Attributo;
 using System.Collections.Generic;
-using TiptoiLocalisation.Kinds;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
@@ -14,27 +13,27 @@ namespace Garroza.Tiptoi.UILayer
 	{
 		#region API
 		// ReSharper disable InconsistentNaming
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private TipToiTextMesh _headlineTextMesh;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private LiquidGridMono _liquidGridMono;
 
 		#region Sprites
 		[Space]
 
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _downloadHelpSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _wifiPenHelpSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _legalNoticeSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _termsOfServiceSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _contactSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private Sprite _helpSprite;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private SpriteAtlas _itemIconsAtlas;
 		#endregion
 

@@ -11,8 +11,6 @@ using SolbeVan.Fenvitia.Utilito.ExtensionMethods;
 
 using Garroza.Tiptoi.BusinessLayer;
 using System.Collections;
-using Garroza.Tiptoi.Service_Layer;
-using SolbeVan.Fenvitia.Utilito.Types;
 
 namespace Garroza.Tiptoi.UILayer
 {
@@ -380,7 +378,7 @@ namespace Garroza.Tiptoi.UILayer
 
 		private ToggleButton GetButtonByTabKind(InstalledProductsTabKind kind)
 		{
-			switch (_selectedTabKind)
+			switch (kind)
 			{
 				case InstalledProductsTabKind.Product:
 					return _productsTabButton;

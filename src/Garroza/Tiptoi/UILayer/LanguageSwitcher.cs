@@ -54,10 +54,8 @@ namespace Garroza.Tiptoi.UILayer {
             _dropDownRect.Wake(_dropDownRectMono, OnSwitchLanguage);
             List<DropDownLanguageRectItemData> dataList = new List<DropDownLanguageRectItemData>();
             for (int i = 0; i < _languageKinds.Count; i++) {
-                // The icon array is indexed by position in the filtered list here, but by the
-                // enum's integer value in SetLanguage. Both agree only if the array order matches
-                // the enum order.
-                dataList.Add(new DropDownLanguageRectItemData(_languageKinds[i], _iconSpritesByLanguageKind[i]));
+                // The icon array is indexed by the enum's integer value, as in SetLanguage.
+                dataList.Add(new DropDownLanguageRectItemData(_languageKinds[i], _iconSpritesByLanguageKind[(int) _languageKinds[i]]));
             }
             _dropDownRect.SetData(dataList);
             _dropDownRect.DisplayData();

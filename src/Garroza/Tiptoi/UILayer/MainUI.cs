@@ -25,7 +25,7 @@ namespace Garroza.Tiptoi.UILayer
         public void ExitBootupLanguageSelection() => ViewController.ExitBootupLanguageSelection();
         public void OnBootupComplete() => ViewController.OnBootupComplete();
         public void UpdateBootupCoverProgress(float normalizedProgress) => ViewController.UpdateBootupCoverProgress(normalizedProgress);
-        public void RequestShowScreen(ContentScreenKind screenKind, Optional<ContentScreenData> data) => AppController.Instance.NavigationDivision.RequestShowScreen(screenKind, data);
+        public void RequestShowScreen(ContentScreenKind screenKind, Optional<ContentScreenData> data = null) => AppController.Instance.NavigationDivision.RequestShowScreen(screenKind, data ?? Optional<ContentScreenData>.Empty());
         public void TryClosePenDependendScreens() => ViewController.TryClosePenDependendScreens();
         public void TryCloseLicenseDependendScreens() => ViewController.TryCloseLicenseDependendScreens();
         public bool IsContentScreenActive(ContentScreenKind screenKind) => ViewController.IsContentScreenActive(screenKind);
@@ -40,7 +40,7 @@ namespace Garroza.Tiptoi.UILayer
         /// </summary>
         public bool OverlayIsShown => ActiveOverlay != null;
         public void ShowPopup(PopupData data) => ViewController.ShowPopup(data);
-        public void HidePopup(PopupKind kind) => ViewController.HidePopup(kind);
+        public void HidePopup(PopupKind kind = PopupKind.Default) => ViewController.HidePopup(kind);
         public void HideAllPopups() => ViewController.HideAllPopups();
         public bool PopupIsShown(PopupKind kind) => ViewController.PopupIsShown(kind);
         public bool PopupIsShown() => ViewController.PopupIsShown();

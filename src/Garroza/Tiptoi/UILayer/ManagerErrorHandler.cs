@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Garroza.Tiptoi.API;
 using Garroza.Tiptoi.BusinessLayer;
 using System;

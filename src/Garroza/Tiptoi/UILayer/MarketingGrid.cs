@@ -19,14 +19,14 @@ public class MarketingGrid : UIElement, IProductAnimatorSource {
 	// Inspector-assigned Variables
 	//-----------------------------------------------------------------------------
 	[SerializeField,
-	 InjectedAsset(required: true)]
+	 InjectedAsset(editable: true)]
 	private GameObject _marketingGridItemPrefab = default;
 
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private Transform _usedGridItemsContainer = default;
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private Transform _unusedGridItemsContainer = default;
 
 	[SerializeField,
@@ -273,5 +273,7 @@ public class MarketingGrid : UIElement, IProductAnimatorSource {
 		// the transform is read.
 		return _usedItems.Where(x => x.Data.Product.IsPresent && x.Data.Product.Get().Id == product.Id).FirstOrDefault().transform as RectTransform;
 	}
+
+	public RectTransform GetLicenseAnimatorSource (AudioContentLicense license) { return null; }
 }
 }

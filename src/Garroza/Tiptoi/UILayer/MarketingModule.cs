@@ -1,7 +1,6 @@
 using SolbeVan.Fenvitia.Attributo;
 using Garroza.Tiptoi.BusinessLayer;
 using TiptoiUILayer.Scripts.Runtime.Utils.Tracking;
-using TiptoiLocalisation.Kinds;
 using UnityEngine;
 using System;
 namespace Garroza.Tiptoi.UILayer
@@ -16,9 +15,9 @@ namespace Garroza.Tiptoi.UILayer
 		// ReSharper disable InconsistentNaming
 		private Action<string, InstallRequester> _downloadProduct;
 
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private TipToiTextMesh _headlineTextMesh;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private MarketingGrid _marketingGrid;
 		// ReSharper restore InconsistentNaming
 		public void Wake(Action<string, InstallRequester> downloadProduct)

@@ -1,6 +1,5 @@
 using System;
 using Garroza.Tiptoi.BusinessLayer;
-using Garroza.Tiptoi.BusinessLayer.ApiLayer;
 
 
 namespace Garroza.Tiptoi.UILayer

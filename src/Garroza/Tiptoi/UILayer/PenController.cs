@@ -7,7 +7,6 @@ using Garroza.Tiptoi.BusinessLayer;
 using Garroza.Tiptoi.Common;
 using Garroza.Tiptoi.PenAccess;
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Claudia;
 using TiptoiUILayer.Scripts.Runtime.Utils.Tracking;
 using UnityEngine;
 using static Garroza.Tiptoi.UILayer.AppController;
@@ -514,8 +513,8 @@ namespace Garroza.Tiptoi.UILayer
         {
             // ReSharper disable once PossibleNullReferenceException
             InstallDivision.OnInstallRequested(product, CurrentPen.IsPresent
-                                                   ? InstallType.Install
-                                                   : InstallType.Download, installRequester
+                                                   ? InstallType.InstallOnPen
+                                                   : InstallType.DownloadOnly, installRequester
                                               );
         }
 

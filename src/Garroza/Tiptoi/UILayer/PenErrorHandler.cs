@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using Garroza.Tiptoi.API;
 using Garroza.Tiptoi.Common;
-using SolbeVan.Fenvitia.Claudia;
 using UnityEngine;
 
 #endregion

@@ -20,7 +20,7 @@ namespace Garroza.Tiptoi.UILayer
             _mono.DeleteRecordingsItem.Wake(onDeleteRecordingsInputCallback);
             _mono.DeleteRecordingsItem.transform.SetParent(_mono.UnusedItemsContainer);
 
-            Wake(cGridLayouterMono, onDeleteFromPCInputCallback, onDeleteFromPCInputCallback, onInstallPenInputCallback);
+            Wake(cGridLayouterMono, onDeleteFromPenInputCallback, onDeleteFromPCInputCallback, onInstallPenInputCallback);
         }
 
         public override void Localize()

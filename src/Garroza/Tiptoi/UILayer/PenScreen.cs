@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Garroza.Tiptoi.BusinessLayer;
 using SolbeVan.Fenvitia.Attributo;
 using SolbeVan.Fenvitia.Utilito.Utils;
-using TiptoiLocalisation.Kinds;
 using UnityEngine;
 namespace Garroza.Tiptoi.UILayer
 {
@@ -13,18 +12,18 @@ namespace Garroza.Tiptoi.UILayer
 	public class PenScreen : ContentScreen, IProductAnimatorSource
 	{
 		// ReSharper disable InconsistentNaming
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private Transform _penShowcaseContainer;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private Transform _installedProductsContainer;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private GameObject _penShowcasePrefab;
-		[InjectedAsset(isMandatory: true)]
+		[InjectedAsset(editable: true)]
 		[SerializeField] private GameObject _installedProductsDisplayPrefab;
 		[Space]
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private TipToiTextMesh _penSerialNumberTextMesh;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private TipToiTextMesh _penFirmwareTextMesh;
 
 		private PenShowcase _showcase;

@@ -1,6 +1,5 @@
 using Garroza.Tiptoi.Common;
 using Garroza.Tiptoi.BusinessLayer;
-using Garroza.Tiptoi.BusinessLayer.BleOta;
 using UnityEngine;
 
 namespace Garroza.Tiptoi.UILayer

@@ -103,9 +103,9 @@ namespace Garroza.Tiptoi.UILayer {
         }
 
         private void DisplayConnectedBar() {
-            // The state NoPen alone decides the disconnected look here, while the eject button and
+            // The state Disconnected alone decides the disconnected look here, while the eject button and
             // sprite check CurrentPen instead, so the two can disagree for a moment.
-            if (TiptoiServices.PenController.CurrentState == PenState.NoPen) {
+            if (TiptoiServices.PenController.CurrentState == PenState.Disconnected) {
                 _connectionGradientImage.ColorGradient = _disconnectedConnectionGradient;
                 _connectionTextMesh.Text = _localizedTextDisconnected;
                 return;
@@ -115,14 +115,14 @@ namespace Garroza.Tiptoi.UILayer {
         }
         
         private void DisplaySpaceBar() {
-            if (TiptoiServices.PenController.CurrentState == PenState.NoPen) {
+            if (TiptoiServices.PenController.CurrentState == PenState.Disconnected) {
                 _diskSpaceFillGradientImage.ColorGradient = _disconnectedSpaceGradient;
                 _diskSpaceBackgroundGradientImage.ColorGradient = _disconnectedSpaceGradient;
                 _diskSpaceTextMesh.Text = "";
                 return;
             }
 
-            // GetPenMemoryInfo can be passed null when the state is not NoPen but no current pen
+            // GetPenMemoryInfo can be passed null when the state is not Disconnected but no current pen
             // is present.
             PenMemoryInfo penMemoryInfo = PenController.GetPenMemoryInfo(TiptoiServices.CurrentPen.IsPresent ? TiptoiServices.CurrentPen.Get() : null);
             // A ratio of used over total drives the fill, for example 3.6 GB used of 4 GB gives a

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Ionic.Zip;
 using Garroza.Tiptoi.Common;
 using UnityEngine;
 using UnityEngine.Networking;

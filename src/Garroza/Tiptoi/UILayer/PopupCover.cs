@@ -44,7 +44,7 @@ namespace Garroza.Tiptoi.UILayer
                 // Prefabs are indexed by the enum's integer value, so the array order must match
                 // PopupKind and hold an entry for every value.
                 GameObject popupPrefab = _popupPrefabs[(int)popupKind];
-                Popup popup = GameObjectUtils.InstantiateFromPrefabAndGetComponent<Popup>(popupPrefab, _inactivePopupsContainer, setActive: false, popupPrefab.name);
+                Popup popup = GameObjectUtils.InstantiateFromPrefabAndGetComponent<Popup>(popupPrefab, _inactivePopupsContainer, usePrototypeName: false, popupPrefab.name);
                 popup.Hide();
                 _popupsByKind.Add(popupKind, popup);
             }

@@ -40,7 +40,7 @@ namespace Garroza.Tiptoi.UILayer
 
         public Action ClickCallback { get; }
 
-        public PopupButtonData(string text, Action clickCallback)
+        public PopupButtonData(string text, Action clickCallback = null)
         {
             Text = text;
             ClickCallback = clickCallback;

@@ -58,7 +58,7 @@ namespace Garroza.Tiptoi.UILayer
                 string text = string.Empty;
 
                 // check if the product is already installed and if there are unused licenses left we show how many licenses are still available
-                Garroza.Tiptoi.BusinessLayer.AudioProduct currentAudioProduct = Garroza.Tiptoi.BusinessLayer.CatalogManager.Instance.Accessor.GetAudio(data.Id);
+                Garroza.Tiptoi.BusinessLayer.AudioProduct currentAudioProduct = CatalogManager.Instance.Accessor.GetAudio(data.Id);
                 // When the product is already on the current pen, the count is shown whenever more
                 // than one licence exists, even if every one is used.
                 if (TiptoiServices.CurrentPen.Get().InstalledAudioProducts.Contains(currentAudioProduct))

@@ -4,7 +4,6 @@ using Garroza.Tiptoi.BusinessLayer;
 using SolbeVan.Fenvitia.Attributo;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using SolbeVan.Fenvitia.Utilito.ExtensionMethods;
-using SolbeVan.Fenvitia.DevKit.Diagnostics;
 using TiptoiUILayer.Scripts.Runtime.Utils.Tracking;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -356,15 +356,14 @@ namespace Garroza.Tiptoi.UILayer
 
             switch(status.Availability)
             {
-                case ProductAvailability.InStock :
-                case ProductAvailability.ShortSupply :
+                case ProductAvailability.AVAILABLE :
+                case ProductAvailability.FEW_AVAILABLE :
                 {
                     productIsInStock = true;
                     break;
                 }
-                case ProductAvailability.OutOfStock :
-                case ProductAvailability.NotYetAvailable :
-                case ProductAvailability.DiscontinuedProduct :
+                case ProductAvailability.UNAVAILABLE :
+                case ProductAvailability.LOCAL_ONLY :
                 {
                     productIsInStock = false;
                     break;

@@ -1,6 +1,4 @@
-using JetBrains.Annotations;
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.DevKit.Diagnostics;
 using System.Collections.Generic;
 using Garroza.Tiptoi.BusinessLayer;
 using Garroza.Tiptoi.Common;

@@ -4,10 +4,8 @@ using Garroza.Tiptoi.Common;
 using Garroza.Tiptoi.UILayer.ExtensionMethods;
 using SolbeVan.Fenvitia.Attributo;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnitySingleton;
 
 namespace Garroza.Tiptoi.UILayer {
 /**
@@ -30,36 +28,36 @@ public class ProductLiquidGridItem : LiquidGridItem {
 	// Inspector-assigned Variables
 	//-----------------------------------------------------------------------------
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private ProductImage _productImage = default;
 
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private ForwardingButton _mainButton = default;
 
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private ForwardingButton _subButton = default;
 
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private Image _productStateIcon = default;
 
 	[SerializeField,
-	 InjectedComponent(required: true)]
+	 InjectedComponent(editable: true)]
 	private Image[] _subButtonGraphics = default;
 
 	[SerializeField,
-	 InjectedAsset(required: true),
+	 InjectedAsset(editable: true),
 	 Space]
 	private Sprite _alreadyInstalledIcon = default;
 
 	[SerializeField,
-	 InjectedAsset(required: true)]
+	 InjectedAsset(editable: true)]
 	private Sprite _alreadyDownloadedIcon = default;
 
 	[SerializeField,
-	 InjectedAsset(required: true)]
+	 InjectedAsset(editable: true)]
 	private Sprite _alreadyInQueueIcon = default;
 
 	[Inline,

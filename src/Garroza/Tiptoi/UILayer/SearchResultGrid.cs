@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using SolbeVan.Fenvitia.Attributo;
-using TiptoiLocalisation.Kinds;
 using TiptoiUILayer.Scripts.Runtime.Utils.Tracking;
 using UnityEngine.EventSystems;
 using UnityEngine;
@@ -15,9 +14,9 @@ namespace Garroza.Tiptoi.UILayer
 	{
 		#region API
 		// ReSharper disable InconsistentNaming
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private TipToiTextMesh _summaryTextMesh;
-		[InjectedComponent(isMandatory: true)]
+		[InjectedComponent(editable: true)]
 		[SerializeField] private LiquidGridMono _liquidGridMono;
 		private ProductLiquidGrid _liquidGrid;
 		private string _searchInputFieldText;

@@ -1,9 +1,7 @@
-using Assets.Plugins.TiptoiManager.Code.BackendLayer.FunctionalityLayer.TiptoiBoxFunctionality;
 using SolbeVan.Fenvitia.Attributo;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI.Extensions;
 
 namespace Garroza.Tiptoi.UILayer
 {

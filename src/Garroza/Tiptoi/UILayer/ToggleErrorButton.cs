@@ -1,7 +1,5 @@
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Utilito.Attribute;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

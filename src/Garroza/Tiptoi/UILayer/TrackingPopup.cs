@@ -22,7 +22,7 @@ namespace Garroza.Tiptoi.UILayer
 
         private void GenerateMessageTextAndSetupLink()
         {
-            string privacyPolicyLink = TextMeshLinker.ToLinkText(Localizer.Get("popup_tracking_privacy_policy"), PRIVACY_POLICY_LINK_ID, isUnderlined: true);
+            string privacyPolicyLink = TextMeshLinker.ToLinkText(Localizer.Get("popup_tracking_privacy_policy"), PRIVACY_POLICY_LINK_ID, applyHyperLinkStyle: true);
             string msg = Localizer.Get("popup_tracking_message");
             // The localised message must contain a {0} placeholder, which takes the privacy policy
             // link.
@@ -36,7 +36,7 @@ namespace Garroza.Tiptoi.UILayer
 
         private void GenerateImprintTextAndSetupLink()
         {
-            string imprintLink = TextMeshLinker.ToLinkText(Localizer.Get("navigationbar_imprint"), IMPRINT_LINK_ID, isUnderlined: true);
+            string imprintLink = TextMeshLinker.ToLinkText(Localizer.Get("navigationbar_imprint"), IMPRINT_LINK_ID, applyHyperLinkStyle: true);
             _imprintText.Text = imprintLink;
 
             TextMeshLinker linker = _imprintText.GetComponent<TextMeshLinker>();

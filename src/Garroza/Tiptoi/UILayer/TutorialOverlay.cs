@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Garroza.Tiptoi.Common;
 using SolbeVan.Fenvitia.Attributo;
-using SolbeVan.Fenvitia.Etic;
-using SolbeVan.Fenvitia.Plani.Plan;
 using SolbeVan.Fenvitia.Utilito.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,9 +1,6 @@
 namespace Garroza.Tiptoi.UILayer
 {
-    using Garroza.Tiptoi.Localization;
-    using Garroza.Tiptoi.Settings;
     using Garroza.Tiptoi.Common;
-    using Garroza.Tiptoi.UILayer.Tutorial;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
@@ -19,7 +16,7 @@ namespace Garroza.Tiptoi.UILayer
         /// <summary>
         /// Immutable once built; the overlay reads it through the two properties below.
         /// </summary>
-        public TutorialOverlayData(TutorialKind tutorialKind, bool showCompletionButton)
+        public TutorialOverlayData(TutorialKind tutorialKind, bool showCompletionButton = false)
         {
             _tutorialKind = tutorialKind;
             _showCompletionButton = showCompletionButton;

@@ -233,7 +233,7 @@ namespace Garroza.Tiptoi.UILayer
 			_authority.OnUserLoggedOut();
 		}
 		
-		public void LoadLicenses(bool showBusyPopup, Action onComplete = null)
+		public void LoadLicenses(bool showBusyPopup = true, Action onComplete = null)
 		{
 			if (showBusyPopup)
 			{
