@@ -79,6 +79,7 @@ namespace Player
             ["TutorialOverlayPaginator._dotPrefab"] = "TutorialPaginatorDot",
             ["ShadowFrameHandler.shadowFramePrefab"] = "ShadowFrame",
             ["GridLayouterMono._itemPrefab"] = "InstalledProductGridLayouterItem",
+            ["LanguageSelection._languageButtonPrefab"] = "LanguageSelectionButton",
         };
 
         /// <summary>Prefab lists, in the order the code indexes them.</summary>
@@ -99,6 +100,13 @@ namespace Player
             },
         };
 
+        /// <summary>Lists of parts inside a prefab: a child object each, carrying the component.</summary>
+        private static readonly Dictionary<string, string[]> PartLists = new Dictionary<string, string[]>
+        {
+            ["AccountOverlay._displays"] = new[] { "AccountWelcomeDisplay", "LoginDisplay", "RegisterDisplay" },
+            ["PictureListPopup._images"] = new[] { "ProductImage", "ProductImage", "ProductImage", "ProductImage" },
+        };
+
         /// <summary>Components that a class fetches from its own GameObject.</summary>
         private static readonly Dictionary<string, string[]> AlsoNeeds = new Dictionary<string, string[]>
         {
@@ -110,48 +118,68 @@ namespace Player
             ["ProductLiquidGridItem"] = new[] { "UnityEngine.Animator" },
             ["AccountInputField"] = new[] { "UnityEngine.Animator" },
             ["ProductAnimatorItem"] = new[] { "UnityEngine.Animation" },
+            ["GradientImage"] = new[] { "UnityEngine.UI.Image" },
             ["ProductDetailSamplePlayer"] = new[] { "UnityEngine.AudioSource" },
             ["ViewController"] = new[] { "UnityEngine.Canvas", "UnityEngine.UI.CanvasScaler", "UnityEngine.UI.GraphicRaycaster" },
         };
 
-        /// <summary>Values the code can't run without ("Class.field").</summary>
-        private static readonly Dictionary<string, Func<object>> Values = new Dictionary<string, Func<object>>
+        /// <summary>Components that the code fetches from the object of a field ("Class.field").</summary>
+        private static readonly Dictionary<string, string> FieldAlsoNeeds = new Dictionary<string, string>
         {
-            ["ApiAccessor._clientIdTesting"] = () => Setting("BACKEND_CLIENT_ID", "manager-client"),
-            ["ApiAccessor._clientSecretTesting"] = () => Setting("BACKEND_CLIENT_SECRET", "manager-secret"),
-            ["ApiAccessor._clientIdProduction"] = () => Setting("BACKEND_CLIENT_ID", "manager-client"),
-            ["ApiAccessor._clientSecretProdution"] = () => Setting("BACKEND_CLIENT_SECRET", "manager-secret"),
-            ["NavigationBar._buttonKinds"] = () => EnumList("NavigationBarButtonKind", "Download", "Catalog", "AudioBook", "Pen", "Help"),
-            ["LocalizationManager.fileToImport"] = () => LocalizationTable(),
-            ["ViewController._viewSpaceKind"] = () => EnumValue("ViewSpaceKind", "UserInterface"),
-            ["ViewController._distanceToCamera"] = () => 100f,
-            ["LiquidGridMono._preferredColumnCount"] = () => 4,
-            ["LiquidGridMono._itemsMarginX"] = () => 16f,
-            ["LiquidGridMono._itemsMarginY"] = () => 16f,
-            ["LiquidGridMono._minItemSize"] = () => 150f,
-            ["LiquidGridMono._maxItemSize"] = () => 260f,
-            ["GridLayouterMono._preferredColumnCount"] = () => 4,
-            ["GridLayouterMono._itemsMarginX"] = () => 16f,
-            ["GridLayouterMono._itemsMarginY"] = () => 16f,
-            ["GridLayouterMono._minItemSize"] = () => 150f,
-            ["GridLayouterMono._maxItemSize"] = () => 260f,
-            ["MarketingGrid._preferredColumnCount"] = () => 3,
-            ["MarketingGrid._itemsMarginX"] = () => 16f,
-            ["MarketingGrid._itemsMarginY"] = () => 16f,
-            ["MarketingGrid._itemSizeMin"] = () => 150f,
-            ["MarketingGrid._itemSizeMax"] = () => 300f,
-            ["DownloadQueueRegion._itemWidth"] = () => 64f,
-            ["DownloadQueueRegion._itemMargin"] = () => 8f,
-            ["DropDownSearchbarRectMonobehaviour._standardItemHeight"] = () => 40f,
-            ["DropDownSearchbarRectMonobehaviour._maxSizeScale"] = () => 1f,
-            ["DropDownSearchbarRectMonobehaviour._visibleItemCount"] = () => 6,
-            ["AudioScreen._headerMaxWidth"] = () => 900f,
-            ["CatalogScreen._headerMaxWidth"] = () => 900f,
-            ["MarketingGridItem._textCharacterLimit"] = () => 60,
-            ["ProductLiquidGridItem._textCharacterLimit"] = () => 60,
-            ["InstalledProductGridLayouterItem._productNameCharacterLimit"] = () => 60,
-            ["DropdownSearchbar._dropdownIsAllowed"] = () => true,
-            ["SortDropdown._defaultSorting"] = () => EnumValue("ProductSortingKind", "Newest"),
+            ["CategoryFilterBar._scrollViewRect"] = "UnityEngine.UI.ScrollRect",
+            ["AccountGenderDropdown._dropdownButton"] = "UnityEngine.Animator",
+            ["StateDropdown.expandButton"] = "UnityEngine.Animator",
+            ["FrameFooter._legalNoticeTextMesh"] = "TextMeshLinker",
+            ["RegisterDisplay._newsletterBodyTextMesh"] = "TextMeshLinker",
+            ["RegisterDisplay._termsOfServiceTextMesh"] = "TextMeshLinker",
+            ["UserHubShopButton._cartCounter"] = "TMPro.TextMeshProUGUI",
+            ["TrackingPopup._messageText"] = "TextMeshLinker",
+            ["TrackingPopup._imprintText"] = "TextMeshLinker",
+            ["ProductDetailShopFrame._openShopButton"] = "TipToiTextMesh",
+            ["TutorialOverlay._completeButton"] = "TipToiTextMesh",
+            ["ProductDetailOverlay._productVisualizationRect"] = "UnityEngine.UI.Image",
+        };
+
+        /// <summary>Values the code can't run without ("Class.field").</summary>
+        private static readonly Dictionary<string, Func<Component, object>> Values = new Dictionary<string, Func<Component, object>>
+        {
+            ["ApiAccessor._clientIdTesting"] = _ => Setting("BACKEND_CLIENT_ID", "manager-client"),
+            ["ApiAccessor._clientSecretTesting"] = _ => Setting("BACKEND_CLIENT_SECRET", "manager-secret"),
+            ["ApiAccessor._clientIdProduction"] = _ => Setting("BACKEND_CLIENT_ID", "manager-client"),
+            ["ApiAccessor._clientSecretProdution"] = _ => Setting("BACKEND_CLIENT_SECRET", "manager-secret"),
+            ["NavigationBar._buttonKinds"] = _ => EnumList("NavigationBarButtonKind", "Download", "Catalog", "AudioBook", "Pen", "Help"),
+            ["LocalizationManager.fileToImport"] = _ => LocalizationTable(),
+            ["ViewController._viewSpaceKind"] = owner => EnumValue("ViewSpaceKind", owner.GetType().Name == "Background3DViewController" ? "ThreeDimensional" : "UserInterface"),
+            ["ViewController._distanceToCamera"] = _ => 100f,
+            ["LiquidGridMono._preferredColumnCount"] = _ => 4,
+            ["LiquidGridMono._itemsMarginX"] = _ => 16f,
+            ["LiquidGridMono._itemsMarginY"] = _ => 16f,
+            ["LiquidGridMono._minItemSize"] = _ => 150f,
+            ["LiquidGridMono._maxItemSize"] = _ => 260f,
+            ["GridLayouterMono._preferredColumnCount"] = _ => 4,
+            ["GridLayouterMono._itemsMarginX"] = _ => 16f,
+            ["GridLayouterMono._itemsMarginY"] = _ => 16f,
+            ["GridLayouterMono._minItemSize"] = _ => 150f,
+            ["GridLayouterMono._maxItemSize"] = _ => 260f,
+            ["MarketingGrid._preferredColumnCount"] = _ => 3,
+            ["MarketingGrid._itemsMarginX"] = _ => 16f,
+            ["MarketingGrid._itemsMarginY"] = _ => 16f,
+            ["MarketingGrid._itemSizeMin"] = _ => 150f,
+            ["MarketingGrid._itemSizeMax"] = _ => 300f,
+            ["DownloadQueueRegion._itemWidth"] = _ => 64f,
+            ["DownloadQueueRegion._itemMargin"] = _ => 8f,
+            ["DropDownSearchbarRectMonobehaviour._standardItemHeight"] = _ => 40f,
+            ["DropDownSearchbarRectMonobehaviour._maxSizeScale"] = _ => 1f,
+            ["DropDownSearchbarRectMonobehaviour._visibleItemCount"] = _ => 6,
+            ["AudioScreen._headerMaxWidth"] = _ => 900f,
+            ["CatalogScreen._headerMaxWidth"] = _ => 900f,
+            ["MarketingGridItem._textCharacterLimit"] = _ => 60,
+            ["ProductLiquidGridItem._textCharacterLimit"] = _ => 60,
+            ["InstalledProductGridLayouterItem._productNameCharacterLimit"] = _ => 60,
+            ["DropdownSearchbar._dropdownIsAllowed"] = _ => true,
+            ["SortDropdown._defaultSorting"] = _ => EnumValue("ProductSortingKind", "Newest"),
+            // a mask by position: both sortings
+            ["SortDropdown._sortingsToDisplay"] = _ => Enum.ToObject(AppType("ProductSortingKind"), 3),
         };
 
         private static readonly Dictionary<string, GameObject> Built = new Dictionary<string, GameObject>();
@@ -188,6 +216,13 @@ namespace Player
             if (key != null && Built.TryGetValue(key, out var cached)) return cached;
             var prefab = NewObject(componentType == null ? "Prefab" : componentType.Split('.').Last(), null);
             prefab.SetActive(false);
+            if (componentType != null && (componentType.EndsWith("Item") || componentType.EndsWith("Button") || componentType.EndsWith("Dot")))
+            {
+                // items and buttons have a size of their own; screens, overlays and regions fill their parent
+                var rect = prefab.GetComponent<RectTransform>();
+                rect.anchorMin = rect.anchorMax = new Vector2(0.5f, 0.5f);
+                rect.sizeDelta = new Vector2(200, 60);
+            }
             if (key != null) Built[key] = prefab;
             if (componentType != null) AddAndFill(prefab, AppType(componentType));
             return prefab;
@@ -205,6 +240,8 @@ namespace Player
         }
 
         private static int _depth;
+
+        private static GameObject Child(string name, Transform parent) => NewObject(name, parent);
 
         private static Component AddAndFill(GameObject go, Type type)
         {
@@ -232,7 +269,7 @@ namespace Player
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)) continue;
+                    if (field.IsInitOnly || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || SetInCode(field)) continue;
                     var key = t.Name + "." + field.Name;
                     var current = field.GetValue(component);
                     var value = ValueFor(component, field, key, current);
@@ -241,34 +278,58 @@ namespace Player
             }
         }
 
+        /// <summary>A field marked not editable (e.g. [InjectedComponent(false)]) is set by the code, not the prefab.</summary>
+        private static bool SetInCode(FieldInfo field) =>
+            field.GetCustomAttributesData().Any(a => a.AttributeType.Namespace == "SolbeVan.Fenvitia.Attributo"
+                                                     && a.ConstructorArguments.Any(arg => arg.Value is bool b && !b));
+
         private static bool IsDefault(object value) =>
             value == null || (value is Object o && o == null) || (value.GetType().IsValueType && value.Equals(Activator.CreateInstance(value.GetType())));
 
         private static object ValueFor(Component owner, FieldInfo field, string key, object current)
         {
             var ft = field.FieldType;
-            if (Values.TryGetValue(key, out var make)) return make();
+            if (Values.TryGetValue(key, out var make)) return make(owner);
             if (PrefabComponents.TryGetValue(key, out var prefabType)) return Build(prefabType, key);
             if (PrefabLists.TryGetValue(key, out var list))
             {
                 var prefabs = list.Select((c, i) => Build(c, key + "[" + i + "]")).ToArray();
                 return ft.IsArray ? (object)prefabs : prefabs.ToList();
             }
+            if (PartLists.TryGetValue(key, out var parts))
+            {
+                var elementType = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+                var made = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                foreach (var part in parts) made.Add(AddAndFill(Child(part, owner.transform), AppType(part)));
+                if (!ft.IsArray) return made;
+                var array = Array.CreateInstance(elementType, made.Count);
+                made.CopyTo(array, 0);
+                return array;
+            }
             if (!IsDefault(current) && !(current is IList l && l.Count == 0 && ft.IsArray)) return null;
             if (ft == typeof(GameObject))
             {
-                if (field.Name == "_itemPrefab") return Build(ItemPrefabFor(owner), key + "@" + ItemPrefabFor(owner));
+                var item = ItemPrefabFor(owner, field.Name);
+                if (item != null) return Build(item, key + "@" + item);
                 if (field.Name.EndsWith("Prefab")) return null;
-                return NewObject(field.Name, owner.transform);
+                var part = Child(field.Name, owner.transform);
+                if (FieldAlsoNeeds.TryGetValue(key, out var needed))
+                    AddAndFill(part, needed.StartsWith("UnityEngine") || needed.StartsWith("TMPro") ? typeof(Object).Assembly.GetType(needed, true) : AppType(needed));
+                return part;
             }
             if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
             {
-                for (var t = owner.transform; t != null; t = t.parent)
+                // a Transform field names a part of the prefab: always a child of its own
+                for (var t = owner.transform; t != null && !typeof(Transform).IsAssignableFrom(ft); t = t.parent)
                 {
                     var found = t.gameObject.GetComponent(ft);
                     if (found != null) return found;
                 }
-                return AddAndFill(NewObject(field.Name, owner.transform), ft);
+                var child = Child(field.Name, owner.transform);
+                var made = typeof(Transform).IsAssignableFrom(ft) ? child.transform : AddAndFill(child, ft);
+                if (FieldAlsoNeeds.TryGetValue(key, out var extra))
+                    AddAndFill(child, extra.StartsWith("UnityEngine") ? typeof(Object).Assembly.GetType(extra, true) : AppType(extra));
+                return made;
             }
             if (AssetTypes.Any(a => a.IsAssignableFrom(ft))) return Asset(ft, field.Name);
             if (ft.IsArray && AssetTypes.Contains(ft.GetElementType()))
@@ -277,22 +338,60 @@ namespace Player
                 for (var i = 0; i < array.Length; i++) array.SetValue(Asset(ft.GetElementType(), field.Name + i), i);
                 return array;
             }
+            // serialized data is never null: empty lists, arrays and strings, data objects with their defaults
+            if (current != null) return null;
+            if (ft == typeof(string)) return "";
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.GetCustomAttribute<SerializableAttribute>() != null && !ft.IsAbstract)
+                return ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(ft, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
             return null;
         }
 
-        private static string ItemPrefabFor(Component owner)
+        /// <summary>Dropdowns whose item prefab the generic holders carry.</summary>
+        private static readonly (string owner, string item)[] DropdownItems =
         {
-            for (var t = owner.transform; t != null; t = t.parent)
-                if (t.gameObject.GetComponent(AppType("HelpScreen")) != null) return "HelpLiquidGridItem";
-            return owner.GetType().Name == "LiquidGridMono" ? "ProductLiquidGridItem" : "InstalledProductGridLayouterItem";
+            ("DropdownSearchbar", "DropdownSearchbarItem"), ("StateDropdown", "DropdownSelectableRectItem"),
+            ("AccountGenderDropdown", "DropdownAccountGenderRectItem"), ("LanguageSwitcher", "DropDownLanguageRectItem")
+        };
+
+        /// <summary>The item prefab of a generic holder, settled by the widget that holds it.</summary>
+        private static string ItemPrefabFor(Component owner, string field)
+        {
+            var ancestors = new List<Component>();
+            for (var t = owner.transform; t != null; t = t.parent) ancestors.AddRange(t.GetComponents<Component>());
+            bool Has(string type) => ancestors.Any(c => AppType(type).IsInstanceOfType(c));
+            if (field == "_itemPrefab")
+            {
+                if (owner.GetType().Name != "LiquidGridMono") return "InstalledProductGridLayouterItem";
+                return Has("HelpScreen") ? "HelpLiquidGridItem" : "ProductLiquidGridItem";
+            }
+            if (field == "_dropdownRectItemPrefab")
+                return DropdownItems.Where(d => Has(d.owner)).Select(d => d.item).FirstOrDefault();
+            return null;
         }
 
+        /// <summary>A blank placeholder for art and other assets.</summary>
         private static object Asset(Type type, string name)
         {
-            var asset = (Object)Activator.CreateInstance(type, true);
+            Object asset;
+            if (type == typeof(Sprite)) asset = BlankSprite();
+            else if (type == typeof(Texture2D)) asset = new Texture2D(4, 4);
+            else if (type == typeof(TextAsset)) asset = new TextAsset("");
+            else if (type == typeof(UnityEngine.U2D.SpriteAtlas))
+            {
+                var atlas = new UnityEngine.U2D.SpriteAtlas();
+                atlas.SetSprites(new[] { BlankSprite() });
+                asset = atlas;
+            }
+            else asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;
             return asset;
         }
+
+        private static Sprite BlankSprite() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100);
 
         /// <summary>The engine's own components get the child objects that the app reads from them.</summary>
         private static void FillEngineComponent(Component component)
@@ -301,6 +400,11 @@ namespace Player
             {
                 if (input.placeholder == null) input.placeholder = NewObject("Placeholder", input.transform).AddComponent<TMPro.TextMeshProUGUI>();
                 if (input.textComponent == null) input.textComponent = NewObject("Text", input.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            }
+            else if (component is UnityEngine.UI.Selectable selectable && selectable.image == null)
+            {
+                // a button's look: its image on the same object
+                selectable.image = selectable.GetComponent<UnityEngine.UI.Image>() ?? selectable.gameObject.AddComponent<UnityEngine.UI.Image>();
             }
             else if (component is UnityEngine.UI.ScrollRect scroll && scroll.content == null)
             {

@@ -95,9 +95,10 @@ namespace Player
         private static IEnumerable<GameObject> Roots() =>
             Object.FindObjectsOfType<Transform>().Select(t => t.root).Distinct().Select(t => t.gameObject);
 
+        /// <summary>The active objects of a tree; the containers that hold what is not shown are left out.</summary>
         private static IEnumerable<Transform> Active(Transform t)
         {
-            if (!t.gameObject.activeInHierarchy) yield break;
+            if (!t.gameObject.activeInHierarchy || t.name.StartsWith("_inactive") || t.name.StartsWith("_unused")) yield break;
             yield return t;
             foreach (Transform child in t)
             foreach (var d in Active(child))

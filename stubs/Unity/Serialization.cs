@@ -194,7 +194,9 @@ namespace UnityEngine
                 return copy;
             }
             if (type.IsValueType) return value;
-            var instance = Activator.CreateInstance(type, true);
+            var instance = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, instance, map);
             return instance;
         }
