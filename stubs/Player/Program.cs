@@ -123,6 +123,9 @@ namespace Player
         {
             var data = new PointerEventData(EventSystem.current);
             var handlers = target.GetComponents<IPointerClickHandler>();
+            // a click on an object lands on the first part of it that takes clicks
+            if (handlers.Length == 0 && target.GetComponentInChildren<IPointerClickHandler>() is Component part)
+                handlers = part.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) throw new ArgumentException($"'{target.name}' takes no clicks");
             foreach (var handler in handlers) handler.OnPointerClick(data);
         }
