@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,10 +18,25 @@ namespace Tests
         protected EngineTest()
         {
             Engine.Reset();
+            ForgetStaticHandlers();
             DataPath = Path.Combine(Path.GetTempPath(), "app-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(DataPath, "cache"));
+        }
+
+        /// <summary>
+        /// A new process starts with no handlers on the app's static events; an earlier test's handlers
+        /// (on objects now destroyed) are dropped.
+        /// </summary>
+        private static void ForgetStaticHandlers()
+        {
+            foreach (var type in typeof(Garroza.Tiptoi.Common.DataService).Assembly.GetTypes())
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters)
+                    field.SetValue(null, null);
+            }
         }
 
         /// <summary>Runs frames until the condition holds; fails the test when it never does.</summary>

@@ -210,6 +210,9 @@ namespace Player
             return new TextAsset(File.ReadAllText(path)) { name = "Localization" };
         }
 
+        /// <summary>Forgets the prefabs built for an earlier scene.</summary>
+        public static void Clear() => Built.Clear();
+
         /// <summary>An inactive GameObject carrying the component, its fields filled by the rule.</summary>
         public static GameObject Build(string componentType, string key = null)
         {
@@ -380,6 +383,13 @@ namespace Player
             if (type == typeof(Sprite)) asset = BlankSprite();
             else if (type == typeof(Texture2D)) asset = new Texture2D(4, 4);
             else if (type == typeof(TextAsset)) asset = new TextAsset("");
+            else if (type == typeof(AnimationClip))
+            {
+                // the code times overlays by a clip's first event
+                var clip = new AnimationClip();
+                clip.AddEvent(new AnimationEvent { time = 0 });
+                asset = clip;
+            }
             else if (type == typeof(UnityEngine.U2D.SpriteAtlas))
             {
                 var atlas = new UnityEngine.U2D.SpriteAtlas();

@@ -34,6 +34,7 @@ namespace Player
         /// <summary>Loads the first scene: its only object carries Bootstrapper.</summary>
         public static GameObject Start()
         {
+            Prefabs.Clear();
             var scene = new GameObject("Bootstrapper");
             scene.SetActive(false);
             var bootstrapper = scene.AddComponent(Prefabs.AppType("Bootstrapper"));
