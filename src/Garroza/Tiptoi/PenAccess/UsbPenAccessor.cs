@@ -934,7 +934,7 @@ namespace Garroza.Tiptoi.PenAccess
                     // destination was deleted up front because File.Move fails if the target
                     // exists.
                     File.Move(tempFilePath, destinationFilePath);
-                    onComplete?.Invoke(filePath);
+                    onComplete?.Invoke(destinationFilePath);
                 };
                 // Clean-up wrapper for failures: it removes both the final and the temp file
                 // before passing the exception on to the caller's onError.
