@@ -168,6 +168,8 @@ namespace Player
             ["MarketingGrid._itemSizeMax"] = _ => 300f,
             ["DownloadQueueRegion._itemWidth"] = _ => 64f,
             ["DownloadQueueRegion._itemMargin"] = _ => 8f,
+            // the pending count's text sits in the part that is shown only while items are pending
+            ["DownloadQueueRegion._pendingTransform"] = owner => owner.transform.Find("_pendingTextMesh").GetComponent<RectTransform>(),
             ["DropDownSearchbarRectMonobehaviour._standardItemHeight"] = _ => 40f,
             ["DropDownSearchbarRectMonobehaviour._maxSizeScale"] = _ => 1f,
             ["DropDownSearchbarRectMonobehaviour._visibleItemCount"] = _ => 6,
@@ -177,6 +179,10 @@ namespace Player
             ["ProductLiquidGridItem._textCharacterLimit"] = _ => 60,
             ["InstalledProductGridLayouterItem._productNameCharacterLimit"] = _ => 60,
             ["DropdownSearchbar._dropdownIsAllowed"] = _ => true,
+            // the display's parts sit in its content: showing and hiding the content shows and hides them
+            ["AccountDisplay._content"] = owner => owner.GetComponent<RectTransform>(),
+            // one tutorial per TutorialKind: its pages' localisation keys (the slides are blank)
+            ["TutorialOverlay._tutorials"] = owner => Tutorials(owner, ("Download", new[] { "tutorial_download_page_1", "tutorial_download_page_2", "tutorial_download_page_3" })),
             ["SortDropdown._defaultSorting"] = _ => EnumValue("ProductSortingKind", "Newest"),
             // a mask by position: both sortings
             ["SortDropdown._sortingsToDisplay"] = _ => Enum.ToObject(AppType("ProductSortingKind"), 3),
@@ -202,6 +208,31 @@ namespace Player
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(AppType(type)));
             foreach (var n in names) list.Add(EnumValue(type, n));
             return list;
+        }
+
+        /// <summary>TutorialOverlay's serialized tutorials (private structs): a kind and its pages, each a slide and a key.</summary>
+        private static object Tutorials(Component owner, params (string kind, string[] keys)[] tutorials)
+        {
+            const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
+            var tutorialType = owner.GetType().GetNestedType("Tutorial", BindingFlags.NonPublic);
+            var pageType = owner.GetType().GetNestedType("TutorialPage", BindingFlags.NonPublic);
+            var made = Array.CreateInstance(tutorialType, tutorials.Length);
+            for (var t = 0; t < tutorials.Length; t++)
+            {
+                var pages = Array.CreateInstance(pageType, tutorials[t].keys.Length);
+                for (var p = 0; p < pages.Length; p++)
+                {
+                    var page = Activator.CreateInstance(pageType);
+                    pageType.GetField("_imageSprite", Fields).SetValue(page, BlankSprite());
+                    pageType.GetField("_textlocalizationKey", Fields).SetValue(page, tutorials[t].keys[p]);
+                    pages.SetValue(page, p);
+                }
+                var tutorial = Activator.CreateInstance(tutorialType);
+                tutorialType.GetField("_kind", Fields).SetValue(tutorial, EnumValue("TutorialKind", tutorials[t].kind));
+                tutorialType.GetField("_pages", Fields).SetValue(tutorial, pages);
+                made.SetValue(tutorial, t);
+            }
+            return made;
         }
 
         private static TextAsset LocalizationTable()
@@ -415,6 +446,11 @@ namespace Player
             {
                 // a button's look: its image on the same object
                 selectable.image = selectable.GetComponent<UnityEngine.UI.Image>() ?? selectable.gameObject.AddComponent<UnityEngine.UI.Image>();
+            }
+            else if (component is Animation animation && animation.clip == null)
+            {
+                // a legacy animation plays its clip: a blank one
+                animation.clip = (AnimationClip)Asset(typeof(AnimationClip), "clip");
             }
             else if (component is UnityEngine.UI.ScrollRect scroll && scroll.content == null)
             {

@@ -2,7 +2,8 @@
 // creates the first scene's only object, which carries Bootstrapper, runs frames until the app
 // quits, and reads what a person does on the screen from standard input, one command a line:
 //   show | click NAME | type NAME TEXT | wait SECONDS | quit
-// NAME is an object's path from its root (a/b/c) or its name when that is unique among active objects.
+// NAME is an object's path from its root (a/b/c) or its name when that is unique among active objects;
+// NAME#N picks the N-th of several.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -113,8 +114,13 @@ namespace Player
             var all = Roots().SelectMany(r => Active(r.transform)).ToList();
             var byPath = all.FirstOrDefault(t => PathOf(t) == name);
             if (byPath != null) return byPath.gameObject;
+            // NAME#N: the N-th (from 1) of the objects of that name, in the order show lists them
+            var hash = name.LastIndexOf('#');
+            var nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out var n) ? n : 0;
+            if (nth > 0) name = name.Substring(0, hash);
             var byName = all.Where(t => t.name == name || PathOf(t).EndsWith("/" + name)).ToList();
-            if (byName.Count == 1) return byName[0].gameObject;
+            if (nth > 0 && nth <= byName.Count) return byName[nth - 1].gameObject;
+            if (byName.Count == 1 && nth <= 1) return byName[0].gameObject;
             throw new ArgumentException(byName.Count == 0 ? $"no active object '{name}'" :
                 $"'{name}' is not unique: " + string.Join(", ", byName.Take(5).Select(PathOf)));
         }

@@ -515,13 +515,14 @@ namespace Garroza.Tiptoi.UILayer
 
         void OnCatalogUpdate()
         {
-            // Catalogue changes are ignored while hidden. Show resets the state and refreshes the
-            // marketing items anyway.
+            _categoryFilterBar.OnCatalogUpdate();
+
+            // While hidden, only the filter bar refreshes its categories. Show resets the state and
+            // refreshes the marketing items anyway.
             if (!IsShown) {
                 return;
             }
 
-            _categoryFilterBar.OnCatalogUpdate();
             // The grid is emptied first, so the UpdateProductPanel call below rebuilds from an
             // empty list rather than from products of the old catalogue.
             _searchResultGrid.FeedSearchResults(string.Empty, new List<ProductLiquidGridItemData>());

@@ -80,8 +80,7 @@ namespace Garroza.Tiptoi.UILayer
         /// </summary>
         public DetailedSearchResult GetDetailedSearchResults(string text, ContentScreenKind kind)
         {
-            var filter = kind == ContentScreenKind.Catalog ? ProductSearchFilter.Product
-                : kind == ContentScreenKind.Audio ? ProductSearchFilter.Audio : ProductSearchFilter.All;
+            var filter = kind == ContentScreenKind.Audio ? ProductSearchFilter.Audio : ProductSearchFilter.Product;
             var result = new DetailedSearchResult(null);
             result.PrimaryResultIds = Search(text, filter, SearchEngineIndexer.PRODUCT_INDEX_FIELD_NAME, SearchEngineIndexer.PRODUCT_INDEX_FIELD_SERIES);
             result.SecondaryResultIds = Search(text, filter, SearchEngineIndexer.PRODUCT_INDEX_FIELD_DESCRIPTION)
