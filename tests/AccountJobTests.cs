@@ -101,7 +101,13 @@ namespace Tests
         {
             WaitShown("TutorialPromptOverlay/_closeButton");
             Click("TutorialPromptOverlay/_closeButton");
-            WaitShown("ConnectPenPopup/_button");
+            DismissPenReminder();
+        }
+
+        /// <summary>The reminder to connect a pen comes once a start, unless a pen is connected.</summary>
+        private static void DismissPenReminder()
+        {
+            if (!Engine.RunUntil(() => Shown("ConnectPenPopup/_button"), 10)) return;
             Click("ConnectPenPopup/_button");
             RunUntil(() => !Shown("ConnectPenPopup/_button"));
         }
@@ -211,8 +217,7 @@ namespace Tests
             RunUntil(IsNormal, 30);
             WaitShown("AccountOverlay/_closeButton");
             Click("AccountOverlay/_closeButton");
-            WaitShown("ConnectPenPopup/_button");
-            Click("ConnectPenPopup/_button");
+            DismissPenReminder();
             Click("_settingsButton/button");
             WaitShown("SettingsOverlay/_trackingEnabledToggle");
             Assert.Equal("toggled=False", TextOf("SettingsOverlay/_trackingEnabledToggle"));
@@ -257,8 +262,7 @@ namespace Tests
             Click("TutorialOverlay/_nextButton");
             Click("TutorialOverlay/_completeButton");
             RunUntil(() => !Shown("TutorialOverlay/_textMesh"));
-            WaitShown("ConnectPenPopup/_button");
-            Click("ConnectPenPopup/_button");
+            DismissPenReminder();
 
             var log = new StringWriter();
             var error = Console.Error;
