@@ -197,6 +197,39 @@ namespace Tests
         }
 
         [Fact]
+        public void OutdatedGameOnThePenIsOfferedAndUpdated()
+        {
+            // the catalog's Weltreise.gme with an older version (bytes 82-89) and its checksum made anew
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "stubs/pen/plug"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            var game = File.ReadAllBytes(Path.Combine(root, "stubs/Backend/data/files/gme/Weltreise.gme"));
+            System.Text.Encoding.ASCII.GetBytes("20230101").CopyTo(game, 82);
+            BitConverter.GetBytes(game.Take(game.Length - 4).Sum(b => (int)b)).CopyTo(game, game.Length - 4);
+            var old = Path.Combine(DataPath, "Weltreise.gme");
+            File.WriteAllBytes(old, game);
+
+            using var machineLock = TakeMachineLock();
+            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Pen("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", old);
+            try
+            {
+                BootAndCloseWelcome(penPlugged: true);
+                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
+                Click("PenStateRegion/_button");
+                Until(() => Shown("PictureListTogglePopup/confirmButton"));
+                Assert.Contains("\"Update pen products\"", Screen);
+                Click("PictureListTogglePopup/confirmButton");
+                var onPen = Path.Combine(mount, "Weltreise.gme");
+                Until(() => File.Exists(onPen) && System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(onPen), 82, 8) == "20240915", 30);
+            }
+            finally
+            {
+                Pen("unplug", "--mount", mount);
+                Directory.Delete(mount);
+            }
+        }
+
+        [Fact]
         public void NothingFoundAndNoPenShowWhatTheCodeSays()
         {
             // no one else's pen may be plugged meanwhile

@@ -134,7 +134,18 @@ namespace Player
             if (handlers.Length == 0 && target.GetComponentInChildren<IPointerClickHandler>() is Component part)
                 handlers = part.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) throw new ArgumentException($"'{target.name}' takes no clicks");
-            foreach (var handler in handlers) handler.OnPointerClick(data);
+            foreach (var handler in handlers)
+            {
+                // as the engine's event system does, an error in a handler is logged and the click goes on
+                try
+                {
+                    handler.OnPointerClick(data);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         public static void Type(GameObject target, string text)
