@@ -316,6 +316,7 @@ namespace Tests
                 PenService.Instance.StopConnectionChecks();
                 Engine.RunUntil(() => !PenAllDrivesInspector.IsSearching, 10);
                 Shell("stubs/pen/unplug", "--mount", mount);
+                Directory.Delete(mount);
             }
         }
 
