@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -265,7 +264,7 @@ namespace Tests
             var owner = Login(RegisterNewUser());
             var serial = "A" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
             var mount = "/mnt/api-test-" + serial.ToLowerInvariant();
-            Shell("stubs/pen/plug", "--mount", mount, serial, "REV4", "GERMAN");
+            PenScript("plug", "--mount", mount, serial, "REV4", "GERMAN");
             try
             {
                 // The app's order: the catalog is there before the pen search starts.
@@ -315,7 +314,7 @@ namespace Tests
             {
                 PenService.Instance.StopConnectionChecks();
                 Engine.RunUntil(() => !PenAllDrivesInspector.IsSearching, 10);
-                Shell("stubs/pen/unplug", "--mount", mount);
+                PenScript("unplug", "--mount", mount);
                 Directory.Delete(mount);
             }
         }
@@ -463,18 +462,6 @@ namespace Tests
         {
             using var users = JsonDocument.Parse(File.ReadAllText(Path.Combine(Backend.Store, "users.json")));
             return users.RootElement.EnumerateArray().Single(u => u.GetProperty("mail").GetString() == mail).Clone();
-        }
-
-        private static void Shell(string script, params string[] args)
-        {
-            var root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(root.FullName, "Tiptoi.slnx"))) root = root.Parent;
-            var start = new ProcessStartInfo(Path.Combine(root.FullName, script)) { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in args) start.ArgumentList.Add(arg);
-            using var process = Process.Start(start);
-            var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, $"{script} failed: {output}");
         }
     }
 }

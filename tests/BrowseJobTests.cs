@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -166,7 +165,7 @@ namespace Tests
         {
             using var machineLock = TakeMachineLock();
             var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            Pen("plug", "--mount", mount, "--fw-version", "110", "BROWSE01", "REV4", "GERMAN");
+            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE01", "REV4", "GERMAN");
             try
             {
                 BootAndCloseWelcome(penPlugged: true);
@@ -191,7 +190,7 @@ namespace Tests
             }
             finally
             {
-                Pen("unplug", "--mount", mount);
+                PenScript("unplug", "--mount", mount);
                 Directory.Delete(mount);
             }
         }
@@ -200,9 +199,7 @@ namespace Tests
         public void OutdatedGameOnThePenIsOfferedAndUpdated()
         {
             // the catalog's Weltreise.gme with an older version (bytes 82-89) and its checksum made anew
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs/pen/plug"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            var game = File.ReadAllBytes(Path.Combine(root, "stubs/Backend/data/files/gme/Weltreise.gme"));
+            var game = File.ReadAllBytes(Path.Combine(Root, "stubs/Backend/data/files/gme/Weltreise.gme"));
             System.Text.Encoding.ASCII.GetBytes("20230101").CopyTo(game, 82);
             BitConverter.GetBytes(game.Take(game.Length - 4).Sum(b => (int)b)).CopyTo(game, game.Length - 4);
             var old = Path.Combine(DataPath, "Weltreise.gme");
@@ -210,7 +207,7 @@ namespace Tests
 
             using var machineLock = TakeMachineLock();
             var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            Pen("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", old);
+            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", old);
             try
             {
                 BootAndCloseWelcome(penPlugged: true);
@@ -224,7 +221,7 @@ namespace Tests
             }
             finally
             {
-                Pen("unplug", "--mount", mount);
+                PenScript("unplug", "--mount", mount);
                 Directory.Delete(mount);
             }
         }
@@ -251,28 +248,6 @@ namespace Tests
             var file = Path.Combine(DataPath, "game_files", "GERMAN", "1003", "20250110", "ZahlenPuzzle.gme");
             Until(() => File.Exists(file), 30);
             Until(() => TextsUnder("ProductDetailOverlay").Contains("Downloaded"));
-        }
-
-        private static void Pen(string command, params string[] args)
-        {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs/pen/plug"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            var info = new ProcessStartInfo(Path.Combine(root, "stubs/pen", command)) { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in args) info.ArgumentList.Add(arg);
-            using var process = Process.Start(info);
-            var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, $"{command} failed: {output}");
-        }
-
-        private static FileStream TakeMachineLock()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "pen-stand-in.lock");
-            for (var deadline = DateTime.UtcNow.AddMinutes(10); ; System.Threading.Thread.Sleep(200))
-            {
-                try { return new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
-                catch (IOException) when (DateTime.UtcNow < deadline) { }
-            }
         }
     }
 }

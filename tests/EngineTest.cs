@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -14,6 +15,9 @@ namespace Tests
     public abstract class EngineTest : IDisposable
     {
         protected readonly string DataPath;
+
+        /// <summary>The repository's root, where the stand-ins' scripts and data are.</summary>
+        protected static readonly string Root = FindRoot();
 
         protected EngineTest()
         {
@@ -36,6 +40,38 @@ namespace Tests
             {
                 if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters)
                     field.SetValue(null, null);
+            }
+        }
+
+        private static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "stubs/pen/plug"))) dir = dir.Parent;
+            return dir?.FullName ?? throw new InvalidOperationException("repository root not found");
+        }
+
+        /// <summary>Runs a pen stand-in script (stubs/pen/plug or unplug); fails the test when it fails.</summary>
+        protected static void PenScript(string name, params string[] args)
+        {
+            var info = new ProcessStartInfo(Path.Combine(Root, "stubs/pen", name)) { RedirectStandardError = true, RedirectStandardOutput = true };
+            foreach (var arg in args) info.ArgumentList.Add(arg);
+            using var process = Process.Start(info);
+            var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, $"{name} {string.Join(' ', args)} failed: {output}");
+        }
+
+        /// <summary>
+        /// The app takes the first pen that it finds among all drives, so two runs of the tests on one machine
+        /// would find each other's pens: a pen is plugged only while holding this lock.
+        /// </summary>
+        protected static FileStream TakeMachineLock()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "pen-stand-in.lock");
+            for (var deadline = DateTime.UtcNow.AddMinutes(10); ; System.Threading.Thread.Sleep(200))
+            {
+                try { return new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
+                catch (IOException) when (DateTime.UtcNow < deadline) { }
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Garroza.Tiptoi.BusinessLayer;
@@ -18,7 +17,6 @@ namespace Tests
     public class PenScreenJobTests : PlayerTest
     {
         private const string Mount = "/mnt/penscreen-pen";
-        private static readonly string Root = FindRoot();
         private readonly FileStream _machineLock = TakeMachineLock();
         private readonly BackendFixture _backend;
 
@@ -310,41 +308,13 @@ namespace Tests
 
         /// <summary>Plugs a pen with the current firmware (no update offered) unless the options say otherwise.</summary>
         private static void Plug(string serial, string generation, string language, params string[] items) =>
-            Script("plug", new[] { "--mount", Mount, "--fw-version", "110", serial, generation, language }.Concat(items).ToArray());
+            PenScript("plug", new[] { "--mount", Mount, "--fw-version", "110", serial, generation, language }.Concat(items).ToArray());
 
-        private static void Unplug() => Script("unplug", "--mount", Mount);
+        private static void Unplug() => PenScript("unplug", "--mount", Mount);
 
         private static string OnPen(string path) => Path.Combine(Mount, path);
 
         private static string GameFile(string name) => Path.Combine(Root, "stubs/Backend/data/files/gme", name);
-
-        private static void Script(string name, params string[] args)
-        {
-            var info = new ProcessStartInfo(Path.Combine(Root, "stubs/pen", name)) { RedirectStandardError = true, RedirectStandardOutput = true };
-            foreach (var arg in args) info.ArgumentList.Add(arg);
-            using var process = Process.Start(info);
-            var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, $"{name} {string.Join(' ', args)} failed: {output}");
-        }
-
-        /// <summary>The app takes the first pen among all drives: a pen is plugged only while holding this lock.</summary>
-        private static FileStream TakeMachineLock()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "pen-stand-in.lock");
-            for (var deadline = DateTime.UtcNow.AddMinutes(10); ; System.Threading.Thread.Sleep(200))
-            {
-                try { return new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None); }
-                catch (IOException) when (DateTime.UtcNow < deadline) { }
-            }
-        }
-
-        private static string FindRoot()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "stubs/pen/plug"))) dir = dir.Parent;
-            return dir?.FullName ?? throw new InvalidOperationException("repository root not found");
-        }
 
         public override void Dispose()
         {
