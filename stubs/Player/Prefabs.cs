@@ -201,6 +201,9 @@ namespace Player
         public static Type AppType(string name) =>
             App.GetType(name.Contains('.') && !name.StartsWith("Bootup.") ? name : Ui + name, true);
 
+        /// <summary>An engine component by its full name, else the app's.</summary>
+        private static Type ComponentType(string name) => typeof(Object).Assembly.GetType(name) ?? AppType(name);
+
         private static object EnumValue(string type, string name) => Enum.Parse(AppType(type), name);
 
         private static object EnumList(string type, params string[] names)
@@ -275,8 +278,6 @@ namespace Player
 
         private static int _depth;
 
-        private static GameObject Child(string name, Transform parent) => NewObject(name, parent);
-
         private static Component AddAndFill(GameObject go, Type type)
         {
             var component = go.GetComponent(type) ?? go.AddComponent(type);
@@ -334,7 +335,7 @@ namespace Player
             {
                 var elementType = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
                 var made = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
-                foreach (var part in parts) made.Add(AddAndFill(Child(part, owner.transform), AppType(part)));
+                foreach (var part in parts) made.Add(AddAndFill(NewObject(part, owner.transform), AppType(part)));
                 if (!ft.IsArray) return made;
                 var array = Array.CreateInstance(elementType, made.Count);
                 made.CopyTo(array, 0);
@@ -346,9 +347,9 @@ namespace Player
                 var item = ItemPrefabFor(owner, field.Name);
                 if (item != null) return Build(item, key + "@" + item);
                 if (field.Name.EndsWith("Prefab")) return null;
-                var part = Child(field.Name, owner.transform);
+                var part = NewObject(field.Name, owner.transform);
                 if (FieldAlsoNeeds.TryGetValue(key, out var needed))
-                    AddAndFill(part, needed.StartsWith("UnityEngine") || needed.StartsWith("TMPro") ? typeof(Object).Assembly.GetType(needed, true) : AppType(needed));
+                    AddAndFill(part, ComponentType(needed));
                 return part;
             }
             if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
@@ -359,10 +360,10 @@ namespace Player
                     var found = t.gameObject.GetComponent(ft);
                     if (found != null) return found;
                 }
-                var child = Child(field.Name, owner.transform);
+                var child = NewObject(field.Name, owner.transform);
                 var made = typeof(Transform).IsAssignableFrom(ft) ? child.transform : AddAndFill(child, ft);
                 if (FieldAlsoNeeds.TryGetValue(key, out var extra))
-                    AddAndFill(child, extra.StartsWith("UnityEngine") ? typeof(Object).Assembly.GetType(extra, true) : AppType(extra));
+                    AddAndFill(child, ComponentType(extra));
                 return made;
             }
             if (AssetTypes.Any(a => a.IsAssignableFrom(ft))) return Asset(ft, field.Name);
