@@ -196,18 +196,22 @@ namespace Tests
         }
 
         [Fact]
-        public void OutdatedGameOnThePenIsOfferedAndUpdated()
+        public void OutdatedGamesOnThePenAreOfferedAndUpdatedAndAQueuedOneCancelled()
         {
-            // the catalog's Weltreise.gme with an older version (bytes 82-89) and its checksum made anew
-            var game = File.ReadAllBytes(Path.Combine(Root, "stubs/Backend/data/files/gme/Weltreise.gme"));
-            System.Text.Encoding.ASCII.GetBytes("20230101").CopyTo(game, 82);
-            BitConverter.GetBytes(game.Take(game.Length - 4).Sum(b => (int)b)).CopyTo(game, game.Length - 4);
-            var old = Path.Combine(DataPath, "Weltreise.gme");
-            File.WriteAllBytes(old, game);
+            // the catalog's games with an older version (bytes 82-89) and their checksums made anew
+            string Outdated(string name)
+            {
+                var game = File.ReadAllBytes(Path.Combine(Root, "stubs/Backend/data/files/gme", name));
+                System.Text.Encoding.ASCII.GetBytes("20230101").CopyTo(game, 82);
+                BitConverter.GetBytes(game.Take(game.Length - 4).Sum(b => (int)b)).CopyTo(game, game.Length - 4);
+                File.WriteAllBytes(Path.Combine(DataPath, name), game);
+                return Path.Combine(DataPath, name);
+            }
+            string VersionOf(string file) => System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(file), 82, 8);
 
             using var machineLock = TakeMachineLock();
             var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", old);
+            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"));
             try
             {
                 BootAndCloseWelcome(penPlugged: true);
@@ -215,9 +219,13 @@ namespace Tests
                 Click("PenStateRegion/_button");
                 Until(() => Shown("PictureListTogglePopup/confirmButton"));
                 Assert.Contains("\"Update pen products\"", Screen);
+                // both are queued at once: the first downloads, the second waits and is cancelled
                 Click("PictureListTogglePopup/confirmButton");
-                var onPen = Path.Combine(mount, "Weltreise.gme");
-                Until(() => File.Exists(onPen) && System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(onPen), 82, 8) == "20240915", 30);
+                Click("_usedItemsContainer/QueueItem0/cancelButton");
+                Until(() => Shown("OneButtonTogglePopup/_button"), 30);
+                var versions = new[] { "Weltreise.gme", "Bauernhof.gme" }.Select(n => VersionOf(Path.Combine(mount, n))).ToList();
+                Assert.Equal(1, versions.Count(v => v == "20230101"));
+                Assert.True(versions.Contains("20240915") || versions.Contains("20240801"));
             }
             finally
             {

@@ -54,7 +54,9 @@ app.UseStaticFiles(new StaticFileOptions
 });
 app.UseRouting();
 
-string Base(HttpRequest r) => $"{r.Scheme}://{r.Host}";
+// File links name a fixed backend host, as the client's own hosts are, so a catalog that the client keeps
+// still works when the stand-in later runs on another port.
+string Base(HttpRequest r) => "https://files.backend.example";
 // A locale without its own data file gets the de_DE data.
 string DataFile(string kind, string locale) =>
     Regex.IsMatch(locale, "^[a-z]{2}_[A-Z]{2}$") && File.Exists(Path.Combine(dataDir, $"{kind}.{locale}.json"))

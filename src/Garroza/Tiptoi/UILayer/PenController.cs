@@ -520,7 +520,7 @@ namespace Garroza.Tiptoi.UILayer
 
         private void InstallProducts(List<Product> products, InstallType installType)
         {
-            InstallDivision.OnInstallsRequested(products, installType, InstallRequester.None);
+            InstallDivision.OnInstallsRequested(products, installType, InstallRequester.InstalledProductsDisplay);
         }
 
         private void InstallAudio(AudioContentLicense license, InstallRequester installRequester)
