@@ -196,6 +196,44 @@ namespace Tests
         }
 
         [Fact]
+        public void InstallFromAMarketingTileASearchResultAndACatalogTileCopiesTheGamesToThePen()
+        {
+            using var machineLock = TakeMachineLock();
+            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE03", "REV4", "GERMAN");
+            // a tile's download button shows while the pointer is over the tile
+            void InstallFrom(string tile, string game, string nth = "")
+            {
+                UnityEngine.EventSystems.SimulatedPointer.Hover(PlayerProgram.Find(tile + "/_mainButton" + nth));
+                Click(tile + "/_subButton");
+                Until(() => File.Exists(Path.Combine(mount, game)), 30);
+                Until(() => Shown("OneButtonTogglePopup/_button"));
+                Click("OneButtonTogglePopup/_button");
+            }
+            try
+            {
+                BootAndCloseWelcome(penPlugged: true);
+                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
+                InstallFrom("MarketingGridItem", "ZahlenPuzzle.gme", "#1");
+
+                Type(Search + "/_inputField", "Welt");
+                Click(Search + "/_fullSearchButton");
+                Until(() => Shown("SearchResultGrid/_liquidGridMono/_scrollRect/Content/ProductItem0"));
+                InstallFrom("SearchResultGrid/_liquidGridMono/_scrollRect/Content/ProductItem0", "Weltreise.gme");
+
+                Navigate(2);
+                Until(() => Screen.Contains("\"Entdecke den Bauernhof\""));
+                var line = Screen.Split('\n').First(l => l.EndsWith("  \"Entdecke den Bauernhof\""));
+                InstallFrom(line.Substring(0, line.IndexOf("/textMesh")), "Bauernhof.gme");
+            }
+            finally
+            {
+                PenScript("unplug", "--mount", mount);
+                Directory.Delete(mount);
+            }
+        }
+
+        [Fact]
         public void OutdatedGamesOnThePenAreOfferedAndUpdatedAndAQueuedOneCancelled()
         {
             // the catalog's games with an older version (bytes 82-89) and their checksums made anew

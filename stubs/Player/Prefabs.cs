@@ -123,6 +123,9 @@ namespace Player
             ["ViewController"] = new[] { "UnityEngine.Canvas", "UnityEngine.UI.CanvasScaler", "UnityEngine.UI.GraphicRaycaster" },
         };
 
+        /// <summary>Tiles whose animator has a controller.</summary>
+        private static readonly HashSet<string> Hovered = new HashSet<string> { "MarketingGridItem", "ProductLiquidGridItem" };
+
         /// <summary>Components that the code fetches from the object of a field ("Class.field").</summary>
         private static readonly Dictionary<string, string> FieldAlsoNeeds = new Dictionary<string, string>
         {
@@ -288,7 +291,11 @@ namespace Player
                 foreach (var extra in extras)
                 {
                     var extraType = typeof(Object).Assembly.GetType(extra, true);
-                    if (go.GetComponent(extraType) == null) go.AddComponent(extraType);
+                    if (go.GetComponent(extraType) != null) continue;
+                    var added = go.AddComponent(extraType);
+                    // a tile's animator runs its controller (a blank one): the tile shows its download button on hover
+                    if (added is Animator animator && Hovered.Contains(t.Name))
+                        animator.runtimeAnimatorController = (RuntimeAnimatorController)Asset(typeof(RuntimeAnimatorController), "controller");
                 }
             }
             foreach (var c in go.GetComponents<Component>()) Fill(c);

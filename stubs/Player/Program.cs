@@ -71,6 +71,7 @@ namespace Player
                         {
                             case "show": Show(); break;
                             case "click": Click(Find(parts[1])); break;
+                            case "hover": SimulatedPointer.Hover(Find(parts[1])); break;
                             case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); break;
                             case "wait": waitUntil = Time.realtimeSinceStartup + double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
                             case "quit":

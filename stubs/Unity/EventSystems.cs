@@ -214,6 +214,11 @@ namespace UnityEngine.EventSystems
             var sorted = raycastResults.OrderByDescending(r => r.sortingOrder).ThenByDescending(r => r.depth).ToList();
             raycastResults.Clear();
             raycastResults.AddRange(sorted);
+            // nothing is laid out or drawn here, so a pointer that the host placed on an object is over that object
+            var placed = SimulatedPointer.PlacedOn(eventData);
+            if (placed == null) return;
+            raycastResults.RemoveAll(r => r.gameObject == placed);
+            raycastResults.Insert(0, new RaycastResult { gameObject = placed, screenPosition = eventData.position });
         }
 
         protected override void OnEnable()
@@ -428,9 +433,16 @@ namespace UnityEngine.EventSystems
             return module != null ? module.MousePointer() : new PointerEventData(system);
         }
 
+        private static (GameObject target, Vector2 position) _placed;
+
+        /// <summary>The active object that the host placed this pointer on, while the pointer stays there.</summary>
+        internal static GameObject PlacedOn(PointerEventData data) =>
+            _placed.target != null && _placed.target.activeInHierarchy && data.position == _placed.position ? _placed.target : null;
+
         private static void Place(PointerEventData data, GameObject target)
         {
             var screen = RectTransformUtility.ScreenPointOf(target.transform);
+            _placed = (target, screen);
             data.position = screen;
             data.button = PointerEventData.InputButton.Left;
             data.scrollDelta = Vector2.zero;
@@ -439,6 +451,7 @@ namespace UnityEngine.EventSystems
 
         private static void Over(PointerEventData data, PointerInputModule module, GameObject target)
         {
+            if (target == null) _placed = default;
             if (module != null)
             {
                 module.EnterExit(data, target);
@@ -473,6 +486,15 @@ namespace UnityEngine.EventSystems
                 PointerInputModule.Release(data, target);
                 Over(data, module, null);
             }
+        }
+
+        /// <summary>The pointer comes over the object and stays there: enter on it, exit on what it left.</summary>
+        public static void Hover(GameObject target)
+        {
+            if (target == null) return;
+            var data = PointerData(EventSystem.current, out var module);
+            Place(data, target);
+            Over(data, module, target);
         }
 
         /// <summary>A wheel turn over the object, sent to the first scroll handler up its hierarchy.</summary>
