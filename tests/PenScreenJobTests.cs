@@ -232,6 +232,26 @@ namespace Tests
             RunUntil(() => Owner("OWNB0001") == annaId, 30);
         }
 
+        [Fact]
+        public void InstallInterruptedByUnpluggingShowsTheErrorAndCleansTheQueue()
+        {
+            BootAndCloseWelcome();
+            Plug("UNPL0001", "REV4", "GERMAN");
+            RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Connected", 30);
+            Click("NavigationBar/NavigationBarButton#2");
+            WaitShown("_activeScreenContainer/CatalogScreen");
+            var tile = PlayerProgram.Describe().Split('\n').First(l => l.EndsWith("  \"Reise um die Welt\"")).Split("/textMesh")[0];
+            UnityEngine.EventSystems.SimulatedPointer.Hover(PlayerProgram.Find(tile + "/_mainButton"));
+            Click(tile + "/_subButton");
+            // the game is downloading when the pen goes
+            PenScript("unplug", "--mount", Mount, "--unwritable");
+            WaitShown("OneButtonPopup/_button", 30);
+            Assert.Equal("Error: pen connection", Text("OneButtonPopup/_headlineTextMesh"));
+            var game = ManagerService.Instance.Catalog.Get().Products.First(p => p.Name == "Reise um die Welt");
+            Assert.False(TiptoiServices.PenController.InstallQueueContains(game));
+            Assert.False(Shown("DownloadQueueRegion/_currentItem/cancelButton"));
+        }
+
         // ---------------------------------------------------------------- the app
 
         /// <summary>Boots on an empty data folder and closes the account welcome (and the prompts that follow it).</summary>
