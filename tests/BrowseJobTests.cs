@@ -27,12 +27,7 @@ namespace Tests
             .Where(l => l.Contains("/" + part + "/") && l.Contains("  \"")).Select(l => l.Substring(l.IndexOf("  \"") + 3).TrimEnd('"')).ToArray();
 
         /// <summary>Clicks the tile that shows the text: its main button, beside the text.</summary>
-        private static void ClickTile(string text)
-        {
-            var line = Screen.Split('\n').First(l => l.EndsWith($"  \"{text}\"") && l.Contains("ProductItem"));
-            var path = line.Substring(0, line.IndexOf("  "));
-            Click(path.Substring(0, path.LastIndexOf('/')) + "/_mainButton");
-        }
+        private static void ClickTile(string text) => Click(Tile(text) + "/_mainButton");
 
         /// <summary>Runs frames until the condition holds; on a timeout the failure shows the screen.</summary>
         private static void Until(Func<bool> condition, float seconds = 15)
@@ -57,6 +52,25 @@ namespace Tests
         }
 
         private static void Pause(float seconds = 1) => UnityEngine.Engine.RunUntil(() => false, seconds);
+
+        /// <summary>Runs the job (given the pen's folder) with a REV4 pen plugged and the app started; the pen goes after.</summary>
+        private static void WithPen(string serial, Action<string> job, params string[] games)
+        {
+            using var machineLock = TakeMachineLock();
+            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            PenScript("plug", new[] { "--mount", mount, "--fw-version", "110", serial, "REV4", "GERMAN" }.Concat(games).ToArray());
+            try
+            {
+                BootAndCloseWelcome(penPlugged: true);
+                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
+                job(mount);
+            }
+            finally
+            {
+                PenScript("unplug", "--mount", mount);
+                Directory.Delete(mount);
+            }
+        }
 
         [Fact]
         public void NavigationBarOpensTheScreensAndTheSettingsOverlay()
@@ -163,18 +177,13 @@ namespace Tests
         [Fact]
         public void InstallFromTheDetailOverlayCopiesTheGameToThePen()
         {
-            using var machineLock = TakeMachineLock();
-            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE01", "REV4", "GERMAN");
-            try
+            WithPen("BROWSE01", mount =>
             {
-                BootAndCloseWelcome(penPlugged: true);
-                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
                 Navigate(2);
                 Until(() => Shown("_activeScreenContainer/CatalogScreen"));
                 ClickTile("Reise um die Welt");
                 Until(() => Shown(Install));
-            Pause();
+                Pause();
                 Click(Install);
                 // the download queue shows the item, then the game is on the pen
                 Assert.True(Shown("DownloadQueueRegion/_currentItem/cancelButton") || File.Exists(Path.Combine(mount, "Weltreise.gme")));
@@ -187,50 +196,34 @@ namespace Tests
                 Navigate(3);
                 Until(() => Shown("_activeScreenContainer/PenScreen"));
                 Until(() => TextsUnder("_penGridMono").Contains("Reise um die Welt"));
-            }
-            finally
-            {
-                PenScript("unplug", "--mount", mount);
-                Directory.Delete(mount);
-            }
+            });
         }
 
         [Fact]
         public void InstallFromAMarketingTileASearchResultAndACatalogTileCopiesTheGamesToThePen()
         {
-            using var machineLock = TakeMachineLock();
-            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE03", "REV4", "GERMAN");
-            // a tile's download button shows while the pointer is over the tile
-            void InstallFrom(string tile, string game, string nth = "")
+            WithPen("BROWSE03", mount =>
             {
-                UnityEngine.EventSystems.SimulatedPointer.Hover(PlayerProgram.Find(tile + "/_mainButton" + nth));
-                Click(tile + "/_subButton");
-                Until(() => File.Exists(Path.Combine(mount, game)), 30);
-                Until(() => Shown("OneButtonTogglePopup/_button"));
-                Click("OneButtonTogglePopup/_button");
-            }
-            try
-            {
-                BootAndCloseWelcome(penPlugged: true);
-                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
+                // a tile's download button shows while the pointer is over the tile
+                void InstallFrom(string tile, string game, string nth = "")
+                {
+                    Hover(tile + "/_mainButton" + nth);
+                    Click(tile + "/_subButton");
+                    Until(() => File.Exists(Path.Combine(mount, game)), 30);
+                    Until(() => Shown("OneButtonTogglePopup/_button"));
+                    Click("OneButtonTogglePopup/_button");
+                }
                 InstallFrom("MarketingGridItem", "ZahlenPuzzle.gme", "#1");
 
                 Type(Search + "/_inputField", "Welt");
                 Click(Search + "/_fullSearchButton");
                 Until(() => Shown("SearchResultGrid/_liquidGridMono/_scrollRect/Content/ProductItem0"));
-                InstallFrom("SearchResultGrid/_liquidGridMono/_scrollRect/Content/ProductItem0", "Weltreise.gme");
+                InstallFrom(Tile("Reise um die Welt"), "Weltreise.gme");
 
                 Navigate(2);
                 Until(() => Screen.Contains("\"Entdecke den Bauernhof\""));
-                var line = Screen.Split('\n').First(l => l.EndsWith("  \"Entdecke den Bauernhof\""));
-                InstallFrom(line.Substring(0, line.IndexOf("/textMesh")), "Bauernhof.gme");
-            }
-            finally
-            {
-                PenScript("unplug", "--mount", mount);
-                Directory.Delete(mount);
-            }
+                InstallFrom(Tile("Entdecke den Bauernhof"), "Bauernhof.gme");
+            });
         }
 
         [Fact]
@@ -247,13 +240,8 @@ namespace Tests
             }
             string VersionOf(string file) => System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(file), 82, 8);
 
-            using var machineLock = TakeMachineLock();
-            var mount = "/mnt/browse-pen-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            PenScript("plug", "--mount", mount, "--fw-version", "110", "BROWSE02", "REV4", "GERMAN", Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"));
-            try
+            WithPen("BROWSE02", mount =>
             {
-                BootAndCloseWelcome(penPlugged: true);
-                Until(() => Screen.Contains("PenStateRegion/_connectionTextMesh  \"Connected\""), 20);
                 Click("PenStateRegion/_button");
                 Until(() => Shown("PictureListTogglePopup/confirmButton"));
                 Assert.Contains("\"Update pen products\"", Screen);
@@ -264,12 +252,7 @@ namespace Tests
                 var versions = new[] { "Weltreise.gme", "Bauernhof.gme" }.Select(n => VersionOf(Path.Combine(mount, n))).ToList();
                 Assert.Equal(1, versions.Count(v => v == "20230101"));
                 Assert.True(versions.Contains("20240915") || versions.Contains("20240801"));
-            }
-            finally
-            {
-                PenScript("unplug", "--mount", mount);
-                Directory.Delete(mount);
-            }
+            }, Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"));
         }
 
         [Fact]

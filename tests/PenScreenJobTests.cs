@@ -240,8 +240,8 @@ namespace Tests
             RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Connected", 30);
             Click("NavigationBar/NavigationBarButton#2");
             WaitShown("_activeScreenContainer/CatalogScreen");
-            var tile = PlayerProgram.Describe().Split('\n').First(l => l.EndsWith("  \"Reise um die Welt\"")).Split("/textMesh")[0];
-            UnityEngine.EventSystems.SimulatedPointer.Hover(PlayerProgram.Find(tile + "/_mainButton"));
+            var tile = Tile("Reise um die Welt");
+            Hover(tile + "/_mainButton");
             Click(tile + "/_subButton");
             // the game is downloading when the pen goes
             PenScript("unplug", "--mount", Mount, "--unwritable");

@@ -1,3 +1,4 @@
+using System.Linq;
 using Garroza.Tiptoi.BusinessLayer;
 using Garroza.Tiptoi.PenAccess;
 using Garroza.Tiptoi.UILayer;
@@ -21,6 +22,17 @@ namespace Tests
         protected static void Click(string name) => PlayerProgram.Click(PlayerProgram.Find(name));
 
         protected static void Type(string name, string text) => PlayerProgram.Type(PlayerProgram.Find(name), text);
+
+        /// <summary>The pointer comes over the object and stays (a tile then shows its download button).</summary>
+        protected static void Hover(string name) => UnityEngine.EventSystems.SimulatedPointer.Hover(PlayerProgram.Find(name));
+
+        /// <summary>The path of the product tile that shows the text.</summary>
+        protected static string Tile(string text)
+        {
+            var line = PlayerProgram.Describe().Split('\n').First(l => l.EndsWith($"  \"{text}\"") && l.Contains("ProductItem"));
+            var path = line.Substring(0, line.IndexOf("  "));
+            return path.Substring(0, path.LastIndexOf('/'));
+        }
 
         protected static bool IsNormal() => AppController.Instance != null && AppController.Instance.CurrentState == AppState.Normal;
 

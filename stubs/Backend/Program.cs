@@ -56,7 +56,7 @@ app.UseRouting();
 
 // File links name a fixed backend host, as the client's own hosts are, so a catalog that the client keeps
 // still works when the stand-in later runs on another port.
-string Base(HttpRequest r) => "https://files.backend.example";
+const string FilesBase = "https://files.backend.example";
 // A locale without its own data file gets the de_DE data.
 string DataFile(string kind, string locale) =>
     Regex.IsMatch(locale, "^[a-z]{2}_[A-Z]{2}$") && File.Exists(Path.Combine(dataDir, $"{kind}.{locale}.json"))
@@ -135,7 +135,7 @@ api.MapGet("/config/{locale}/{os}", (HttpContext ctx, string locale, string os) 
 {
     if (Authorize(ctx, false, out _) is { } denied) return denied;
     if (os != "WIN" && os != "MAC") return Error(ctx, 400, "invalid_request", "Unknown operating system " + os);
-    var config = JsonNode.Parse(File.ReadAllText(DataFile("config", locale)).Replace("{base}", Base(ctx.Request))
+    var config = JsonNode.Parse(File.ReadAllText(DataFile("config", locale)).Replace("{base}", FilesBase)
         .Replace("{os}", os).Replace("{ext}", os == "WIN" ? ".exe" : ".pkg"))!.AsObject();
     config.Remove("_comment");
     // catalogModifiedAt always names the catalog that this locale is served, so the client's staleness check holds.
@@ -147,7 +147,7 @@ api.MapGet("/config/{locale}/{os}", (HttpContext ctx, string locale, string os) 
 api.MapGet("/catalog/{locale}", (HttpContext ctx, string locale) =>
 {
     if (Authorize(ctx, false, out _) is { } denied) return denied;
-    var catalog = JsonNode.Parse(File.ReadAllText(DataFile("catalog", locale)).Replace("{base}", Base(ctx.Request)))!.AsObject();
+    var catalog = JsonNode.Parse(File.ReadAllText(DataFile("catalog", locale)).Replace("{base}", FilesBase))!.AsObject();
     catalog.Remove("_comment");
     return Results.Text(catalog.ToJsonString(Data.Relaxed), "application/json; charset=utf-8");
 });
