@@ -291,7 +291,7 @@ namespace Tests
         // ---------------------------------------------------------------- 5. app update
 
         [Fact]
-        public void ForcedUpdateQuitsWhenDeclinedAndDownloadsTheInstallerWhenAccepted()
+        public void ForcedUpdateQuitsWhenDeclinedAndOpensTheDownloadedInstallerWhenAccepted()
         {
             using var backend = new BackendProcess(new Dictionary<string, string> { ["BACKEND_MIN_MANAGER_VERSION"] = "2.0.0" });
             using (_fixture.Use(backend))
@@ -311,6 +311,24 @@ namespace Tests
                 Assert.Contains("2.0.0", installer[0]);
                 Assert.True(new FileInfo(installer[0]).Length > 0);
                 Assert.Equal(1, backend.Requests.Count(r => r.StartsWith("GET /files/manager/") && r.EndsWith("-> 200")));
+
+                // OK opens the installer with the desktop's opener (its stand-in logs the file) and the app quits
+                var opened = Path.Combine(DataPath, "opened.log");
+                var path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs/Desktop") + ":" + path);
+                Environment.SetEnvironmentVariable("OPENER_LOG", opened);
+                try
+                {
+                    Click("OneButtonPopup/_button");
+                    RunUntil(() => Engine.QuitRequested, 15);
+                    RunUntil(() => File.Exists(opened), 15);
+                    Assert.Equal("[xdg-open] " + installer[0], File.ReadAllText(opened).Trim());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                    Environment.SetEnvironmentVariable("OPENER_LOG", null);
+                }
             }
         }
 

@@ -73,6 +73,7 @@ namespace Garroza.Tiptoi.UILayer
             {
                 FileName = Path.GetFileName(installerFilePath),
                 WorkingDirectory = installDirectoryPath,
+                UseShellExecute = true,
             });
 
             AppController.Instance.RequestApplicationQuit();
