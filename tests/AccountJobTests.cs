@@ -321,7 +321,8 @@ namespace Tests
                 {
                     Click("OneButtonPopup/_button");
                     RunUntil(() => Engine.QuitRequested, 15);
-                    RunUntil(() => File.Exists(opened), 15);
+                    // the app has quit: no more frames, the opener is waited for in real time
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(opened) && new FileInfo(opened).Length > 0, 15000));
                     Assert.Equal("[xdg-open] " + installer[0], File.ReadAllText(opened).Trim());
                 }
                 finally

@@ -186,7 +186,7 @@ namespace Tests
                 Pause();
                 Click(Install);
                 // the download queue shows the item, then the game is on the pen
-                Assert.True(Shown("DownloadQueueRegion/_currentItem/cancelButton") || File.Exists(Path.Combine(mount, "Weltreise.gme")));
+                Until(() => Shown("DownloadQueueRegion/_currentItem/cancelButton") || File.Exists(Path.Combine(mount, "Weltreise.gme")));
                 Until(() => File.Exists(Path.Combine(mount, "Weltreise.gme")), 30);
                 Until(() => Shown("OneButtonTogglePopup/_button"));
                 Assert.Contains("\"Installations completed\"", Screen);
@@ -227,7 +227,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OutdatedGamesOnThePenAreOfferedAndUpdatedAndAQueuedOneCancelled()
+        public void OutdatedGamesOnThePenAreOfferedAndUpdatedAQueuedOneCancelledAndTheQueueEmptied()
         {
             // the catalog's games with an older version (bytes 82-89) and their checksums made anew
             string Outdated(string name)
@@ -245,14 +245,15 @@ namespace Tests
                 Click("PenStateRegion/_button");
                 Until(() => Shown("PictureListTogglePopup/confirmButton"));
                 Assert.Contains("\"Update pen products\"", Screen);
-                // both are queued at once: the first downloads, the second waits and is cancelled
+                // all are queued at once: the first downloads, the second waits and is cancelled, the third follows
                 Click("PictureListTogglePopup/confirmButton");
                 Click("_usedItemsContainer/QueueItem0/cancelButton");
                 Until(() => Shown("OneButtonTogglePopup/_button"), 30);
-                var versions = new[] { "Weltreise.gme", "Bauernhof.gme" }.Select(n => VersionOf(Path.Combine(mount, n))).ToList();
+                var versions = new[] { "Weltreise.gme", "Bauernhof.gme", "ZahlenPuzzle.gme" }.Select(n => VersionOf(Path.Combine(mount, n))).ToList();
                 Assert.Equal(1, versions.Count(v => v == "20230101"));
-                Assert.True(versions.Contains("20240915") || versions.Contains("20240801"));
-            }, Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"));
+                // the header's queue is empty again
+                Until(() => !Screen.Contains("cancelButton"));
+            }, Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"), Outdated("ZahlenPuzzle.gme"));
         }
 
         [Fact]

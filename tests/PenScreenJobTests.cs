@@ -115,15 +115,20 @@ namespace Tests
             Click("TwoButtonPopup/denyButton");
             Assert.Equal(InstalledProductsTabKind.Product, TiptoiServices.PenController.PenScreen.SelectedTabKind);
 
-            // eject through the native bridge: done, back to the download screen; then the pen is pulled
+            // eject through the native bridge: the drive is unmounted, back to the download screen, the pen is gone
             Click("PenStateRegion/_ejectPenButton");
             WaitShown("OneButtonTogglePopup/_button");
             Assert.Equal("Eject pen complete", Text("OneButtonTogglePopup/_headlineTextMesh"));
+            Assert.DoesNotContain(DriveInfo.GetDrives(), d => d.Name == Mount);
             WaitShown("_activeScreenContainer/DownloadScreen");
             Assert.False(Shown("BusyPopup"));
             Click("OneButtonTogglePopup/_button");
-            Unplug();
             RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Not connected", 30);
+            Assert.Contains("NavigationBarButton/button  [button, not interactable]", PlayerProgram.Describe());
+
+            // plugged again, the pen is back
+            Plug("SCRN0002", "REV4", "GERMAN");
+            RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Connected", 30);
         }
 
         [Fact]

@@ -424,9 +424,11 @@ namespace Player
             else if (type == typeof(TextAsset)) asset = new TextAsset("");
             else if (type == typeof(AnimationClip))
             {
-                // the code times overlays by a clip's first event
+                // the code times overlays by a clip's first event and reports an animation's end (e.g. a download
+                // queue item's) only after a positive length: a blank clip is one frame long
                 var clip = new AnimationClip();
                 clip.AddEvent(new AnimationEvent { time = 0 });
+                clip.SetCurve("", typeof(Transform), "blank", AnimationCurve.Linear(0, 0, 1 / clip.frameRate, 0));
                 asset = clip;
             }
             else if (type == typeof(UnityEngine.U2D.SpriteAtlas))

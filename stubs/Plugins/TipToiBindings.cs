@@ -1,7 +1,11 @@
 // Stand-in for the native plug-in bridge: the embedded shop web view, the mouse cursor, the minimum
-// window size and ejecting the pen drive. Nothing is drawn or unmounted here: each call is logged
-// and the app goes on. The web view shows no page, so a checkout in it is never paid.
+// window size and ejecting the pen drive. Nothing is drawn here: each call is logged and the app goes
+// on; ejecting unmounts the pen's drive. The web view shows no page, so a checkout in it is never paid.
 using System;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class TipToiBindings
@@ -27,12 +31,32 @@ public static class TipToiBindings
     }
 
     /// <summary>
-    /// Answers at once that the drive was ejected; the drive itself stays mounted.
+    /// Ejects the pen: unmounts the drive that holds the pen's log file (every mount stacked on its path, as
+    /// stubs/pen/unplug does) and answers whether that worked.
     /// </summary>
     public static void UnmountTiptoiDrive(Action<bool> onDone)
     {
-        Log("eject pen drive: reported as done");
-        onDone?.Invoke(true);
+        var drive = DriveInfo.GetDrives().FirstOrDefault(d => File.Exists(Path.Combine(d.Name, ".tiptoi.log")));
+        var ejected = drive != null && Unmount(drive.Name);
+        Log("eject pen drive " + (drive != null ? drive.Name : "(no pen drive)") + (ejected ? ": unmounted" : ": failed"));
+        onDone?.Invoke(ejected);
+    }
+
+    private static bool Unmount(string path)
+    {
+        while (DriveInfo.GetDrives().Any(d => d.Name == path))
+        {
+            using var umount = Process.Start(new ProcessStartInfo("umount", path) { RedirectStandardError = true });
+            var error = umount.StandardError.ReadToEnd();
+            umount.WaitForExit();
+            if (umount.ExitCode != 0)
+            {
+                Log("umount " + path + ": " + error.Trim());
+                return false;
+            }
+        }
+
+        return true;
     }
 
     public static void CreateWebView(Transform container, Vector4 margins)
