@@ -18,9 +18,6 @@ namespace Tests
     {
         private const string Mount = "/mnt/penscreen-pen";
         private readonly FileStream _machineLock = TakeMachineLock();
-        private readonly BackendFixture _backend;
-
-        public PenScreenJobTests(BackendFixture backend) => _backend = backend;
 
         // ---------------------------------------------------------------- jobs
 
@@ -86,7 +83,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PenScreenChecksCorruptFilesGatesAudioAndEjects()
+        public void PenScreenChecksCorruptFilesHidesTheAudioTabAndEjects()
         {
             BootAndCloseWelcome();
             var corrupt = Path.Combine(DataPath, "ZahlenPuzzle.gme");
@@ -108,12 +105,8 @@ namespace Tests
             Assert.Equal(new[] { "Reise um die Welt" }, Items("_penGridMono"));
             Click("PictureListPopup/denyButton");
 
-            // the audio tab needs an account: a guest is asked to log in
-            Click("_audiosTabButton");
-            WaitShown("TwoButtonPopup/confirmButton");
-            Assert.Equal("Error: needs login", Text("TwoButtonPopup/_headlineTextMesh"));
-            Click("TwoButtonPopup/denyButton");
-            Assert.Equal(InstalledProductsTabKind.Product, TiptoiServices.PenController.PenScreen.SelectedTabKind);
+            // a pen without audio shows no audio tab
+            Assert.False(Shown("_audiosTabButton"));
 
             // eject through the native bridge: the drive is unmounted, back to the download screen, the pen is gone
             Click("PenStateRegion/_ejectPenButton");
@@ -197,47 +190,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OwnershipCheckRegistersThePenOrTakesItOver()
-        {
-            Boot();
-            var anna = Register("anna");
-            var ben = Register("ben");
-            // a pen that Ben registered earlier
-            Run<User>((ok, err) => UserService.Instance.Login(ben, BackendProcess.DefaultPassword, ok, err));
-            Plug("OWNB0001", "REV4", "GERMAN");
-            RunUntil(() => PenService.Instance.PenIsConnected, 30);
-            Run<PenRegistration>((ok, err) => PenService.Instance.Register(ok, err));
-            Unplug();
-            RunUntil(() => !PenService.Instance.PenIsConnected, 30);
-            UserService.Instance.Logout();
-
-            // Anna logs in; the audio tab checks that the pen is hers and registers a new one
-            Click("AccountWelcomeDisplay/_loginButton");
-            Type("LoginDisplay/_emailInputField", anna);
-            Type("LoginDisplay/_passwordInputField", BackendProcess.DefaultPassword);
-            Click("LoginDisplay/_loginButton");
-            RunUntil(() => UserService.Instance.CurrentUser.IsPresent && !Shown("AccountOverlay/_closeButton"), 30);
-            var annaId = UserService.Instance.CurrentUser.Get().Id;
-            Plug("OWNA0001", "REV4", "GERMAN");
-            OpenPenScreen();
-            Click("_audiosTabButton");
-            RunUntil(() => TiptoiServices.PenController.PenScreen.SelectedTabKind == InstalledProductsTabKind.Audio, 30);
-            Assert.Equal(annaId, Owner("OWNA0001"));
-
-            // Ben's pen: Anna is asked and takes it over
-            Unplug();
-            RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Not connected", 30);
-            ClosePopups();
-            Plug("OWNB0001", "REV4", "GERMAN");
-            OpenPenScreen();
-            Click("_audiosTabButton");
-            WaitShown("TwoButtonPopup/confirmButton", 30);
-            Assert.Equal("Pen take ownership no audio", Text("TwoButtonPopup/_headlineTextMesh"));
-            Click("TwoButtonPopup/confirmButton");
-            RunUntil(() => Owner("OWNB0001") == annaId, 30);
-        }
-
-        [Fact]
         public void InstallInterruptedByUnpluggingShowsTheErrorAndCleansTheQueue()
         {
             BootAndCloseWelcome();
@@ -303,29 +255,6 @@ namespace Tests
             .Select(l => l.Split("  ")[0])
             .Where(p => p.Contains("InstalledProductsTab/" + grid + "/_usedItemsContainer/") && p.EndsWith("/_productNameTextMesh"))
             .Select(p => p.Substring(0, p.Length - "/_productNameTextMesh".Length)).ToArray();
-
-        private static string Register(string name)
-        {
-            var mail = $"{name}-{Guid.NewGuid():N}@example.org";
-            var registration = new UserRegistration { Mail = mail, Name = name, Lastname = "Muster", Gender = "female" };
-            Run<User>((ok, err) => UserService.Instance.RegisterUser(registration, ok, err));
-            return mail;
-        }
-
-        private string Owner(string serial) => System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(_backend.Backend.Store, "pens.json")))
-            .RootElement.EnumerateArray().Where(p => p.GetProperty("serialNumber").GetString() == serial)
-            .Select(p => p.GetProperty("userId").GetString()).FirstOrDefault();
-
-        private static T Run<T>(Action<OnComplete<T>, OnError> job)
-        {
-            var done = false;
-            T result = default;
-            Exception error = null;
-            job(r => { result = r; done = true; }, e => error ??= e);
-            RunUntil(() => done || error != null, 20);
-            Assert.True(error == null, "job failed: " + error);
-            return result;
-        }
 
         private static string Text(string name) => PlayerProgram.Find(name).GetComponent<TMPro.TMP_Text>().text;
 

@@ -143,6 +143,18 @@ namespace Player
             ["ProductDetailOverlay._productVisualizationRect"] = "UnityEngine.UI.Image",
         };
 
+        /// <summary>Parts that sit inside another part of the prefab ("Class.field" and the field of the part that holds it).</summary>
+        private static readonly Dictionary<string, string> Inside = new Dictionary<string, string>
+        {
+            // the tab buttons and their labels sit in the container that is hidden on pens without audio
+            ["InstalledProductsDisplay._productsTabButton"] = "_tabButtonsContainer",
+            ["InstalledProductsDisplay._audiosTabButton"] = "_tabButtonsContainer",
+            ["InstalledProductsDisplay._productsTabButtonTextMesh"] = "_productsTabButton",
+            ["InstalledProductsDisplay._audiosTabButtonTextMesh"] = "_audiosTabButton",
+            // the link text is the label of the button that opens the page
+            ["AccountWidget._toOnlineAccountTextMesh"] = "_toOnlineAccountButton",
+        };
+
         /// <summary>Values the code can't run without ("Class.field").</summary>
         private static readonly Dictionary<string, Func<Component, object>> Values = new Dictionary<string, Func<Component, object>>
         {
@@ -182,6 +194,8 @@ namespace Player
             ["ProductLiquidGridItem._textCharacterLimit"] = _ => 60,
             ["InstalledProductGridLayouterItem._productNameCharacterLimit"] = _ => 60,
             ["DropdownSearchbar._dropdownIsAllowed"] = _ => true,
+            // the search bar's move between the screen's home and its search results
+            ["DownloadScreen._animationCurve"] = _ => AnimationCurve.Linear(0, 0, 1, 1),
             // the display's parts sit in its content: showing and hiding the content shows and hides them
             ["AccountDisplay._content"] = owner => owner.GetComponent<RectTransform>(),
             // one tutorial per TutorialKind: its pages' localisation keys (the slides are blank)
@@ -311,16 +325,24 @@ namespace Player
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || SetInCode(field)) continue;
                     var key = t.Name + "." + field.Name;
+                    if (field.IsInitOnly || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || (SetInCode(field) && !Values.ContainsKey(key))) continue;
                     var current = field.GetValue(component);
                     var value = ValueFor(component, field, key, current);
                     if (value != null) field.SetValue(component, value);
                 }
+                foreach (var place in Inside.Where(p => p.Key.StartsWith(t.Name + ".")))
+                    PartOf(component, t, place.Key.Substring(t.Name.Length + 1)).SetParent(PartOf(component, t, place.Value), false);
             }
         }
 
-        /// <summary>A field marked not editable (e.g. [InjectedComponent(false)]) is set by the code, not the prefab.</summary>
+        private static Transform PartOf(Component owner, Type type, string field)
+        {
+            var value = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+            return value is GameObject go ? go.transform : ((Component)value).transform;
+        }
+
+        /// <summary>A field marked not editable (e.g. [InjectedComponent(false)]) is set by the code, not the prefab, unless the table holds its value.</summary>
         private static bool SetInCode(FieldInfo field) =>
             field.GetCustomAttributesData().Any(a => a.AttributeType.Namespace == "SolbeVan.Fenvitia.Attributo"
                                                      && a.ConstructorArguments.Any(arg => arg.Value is bool b && !b));

@@ -1,7 +1,7 @@
 // The host's part (stand-in for what the engine does when it opens the app): builds the prefabs,
 // creates the first scene's only object, which carries Bootstrapper, runs frames until the app
 // quits, and reads what a person does on the screen from standard input, one command a line:
-//   show | click NAME | type NAME TEXT | wait SECONDS | quit
+//   show | click NAME [LINKID] | hover NAME | type NAME TEXT | wait SECONDS | quit
 // NAME is an object's path from its root (a/b/c) or its name when that is unique among active objects;
 // NAME#N picks the N-th of several.
 using System;
@@ -70,7 +70,7 @@ namespace Player
                         switch (parts[0])
                         {
                             case "show": Show(); break;
-                            case "click": Click(Find(parts[1])); break;
+                            case "click": Click(Find(parts[1]), parts.Length > 2 ? parts[2] : null); break;
                             case "hover": SimulatedPointer.Hover(Find(parts[1])); break;
                             case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); break;
                             case "wait": waitUntil = Time.realtimeSinceStartup + double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); break;
@@ -126,15 +126,23 @@ namespace Player
                 $"'{name}' is not unique: " + string.Join(", ", byName.Take(5).Select(PathOf)));
         }
 
-        /// <summary>What a click does: the Button's click and the object's pointer-click handlers.</summary>
-        public static void Click(GameObject target)
+        /// <summary>
+        /// What a click does: the Button's click and the object's pointer-click handlers. A click on a text that holds
+        /// links lands on a link: the first one, or the one named.
+        /// </summary>
+        public static void Click(GameObject target, string linkId = null)
         {
             var data = new PointerEventData(EventSystem.current);
             var handlers = target.GetComponents<IPointerClickHandler>();
-            // a click on an object lands on the first part of it that takes clicks
+            // a click on an object lands on the first part of it that takes clicks, else (as the engine's event
+            // system does) on the nearest object above it that takes clicks
             if (handlers.Length == 0 && target.GetComponentInChildren<IPointerClickHandler>() is Component part)
                 handlers = part.GetComponents<IPointerClickHandler>();
+            if (handlers.Length == 0 && target.GetComponentInParent<IPointerClickHandler>() is Component above)
+                handlers = above.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) throw new ArgumentException($"'{target.name}' takes no clicks");
+            using var pointer = target.GetComponent<TMP_Text>() is TMP_Text text ? SimulatedPointer.OverLink(text, linkId) : null;
+            if (linkId != null && pointer == null) throw new ArgumentException($"'{target.name}' holds no link '{linkId}'");
             foreach (var handler in handlers)
             {
                 // as the engine's event system does, an error in a handler is logged and the click goes on

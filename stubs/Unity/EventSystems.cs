@@ -497,6 +497,19 @@ namespace UnityEngine.EventSystems
             Over(data, module, target);
         }
 
+        /// <summary>
+        /// Host: Input.mousePosition is over a link of the text (the first, or the one with the id), at its first
+        /// character, until disposed; null when the text holds no such link.
+        /// </summary>
+        public static IDisposable OverLink(TMPro.TMP_Text text, string linkId)
+        {
+            text.Visible(out var links);
+            var link = links.FindIndex(l => l.length > 0 && (linkId == null || l.id == linkId));
+            if (link < 0) return null;
+            var box = text.CharacterBox(links[link].first);
+            return Input.PointerAt(RectTransformUtility.WorldToScreen(text.rectTransform.TransformPoint(box.center)));
+        }
+
         /// <summary>A wheel turn over the object, sent to the first scroll handler up its hierarchy.</summary>
         public static void Scroll(GameObject target, Vector2 delta)
         {
