@@ -251,6 +251,7 @@ namespace Tests
                 Until(() => Shown("OneButtonTogglePopup/_button"), 30);
                 var versions = new[] { "Weltreise.gme", "Bauernhof.gme", "ZahlenPuzzle.gme" }.Select(n => VersionOf(Path.Combine(mount, n))).ToList();
                 Assert.Equal(1, versions.Count(v => v == "20230101"));
+                Assert.True(versions.Contains("20240915") || versions.Contains("20240801"));
                 // the header's queue is empty again
                 Until(() => !Screen.Contains("cancelButton"));
             }, Outdated("Weltreise.gme"), Outdated("Bauernhof.gme"), Outdated("ZahlenPuzzle.gme"));
