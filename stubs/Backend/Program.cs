@@ -263,12 +263,7 @@ sealed class Tokens(byte[] key, string clientId, int accessTtl, int refreshTtl)
     string Sign(Dictionary<string, object?> claims)
     {
         var header = B64("""{"alg":"HS256","typ":"JWT"}"""u8.ToArray());
-        // The client decodes header and payload with plain base64 (it restores padding but not '-'/'_'), so a
-        // space or two is added inside the JSON until its encoding needs neither character.
-        var json = JsonSerializer.Serialize(claims);
-        var payload = B64(Encoding.UTF8.GetBytes(json));
-        for (var pad = 1; pad < 4 && (payload.Contains('-') || payload.Contains('_')); pad++)
-            payload = B64(Encoding.UTF8.GetBytes("{" + new string(' ', pad) + json[1..]));
+        var payload = B64(JsonSerializer.SerializeToUtf8Bytes(claims));
         return $"{header}.{payload}.{B64(HMACSHA256.HashData(key, Encoding.ASCII.GetBytes(header + "." + payload)))}";
     }
 

@@ -37,11 +37,11 @@ namespace Garroza.Tiptoi.API
             // Expects three dot-separated parts; fewer throw IndexOutOfRangeException.
             var parts = accessToken.Split('.');
             // JWT parts are base64url without padding, so padding is restored before decoding; '-'
-            // and '_' are not rewritten here.
+            // and '_' are rewritten to '+' and '/' first.
             result.header = JsonSerializable<JwtHeader>.FromJson(
-                Encoding.UTF8.GetString(Convert.FromBase64String(Base64Utils.EnsurePadding(parts[0]))));
+                Encoding.UTF8.GetString(Convert.FromBase64String(Base64Utils.EnsurePadding(parts[0].Replace('-', '+').Replace('_', '/')))));
             result.payload = JsonSerializable<JwtPayload>.FromJson(
-                Encoding.UTF8.GetString(Convert.FromBase64String(Base64Utils.EnsurePadding(parts[1]))));
+                Encoding.UTF8.GetString(Convert.FromBase64String(Base64Utils.EnsurePadding(parts[1].Replace('-', '+').Replace('_', '/')))));
             result.signature = parts[2];
             return result;
         }
