@@ -37,9 +37,8 @@ namespace Garroza.Tiptoi.BusinessLayer
 
         public void GetOrLoadFile(OnComplete<string> onComplete, OnError onError, OnProgress onProgress = null) {
             if (!IsLocal) {
-                // Rebuilt with the current language, so it can differ from _fileDirectory, and
-                // therefore from the reported FilePath, after a language change.
-                var filedirectory = Application.persistentDataPath + "/firmware/" + UnitySingleton<ManagerService>.Instance.Language + "/" + _penGeneration + "/" + _version + "/";
+                // Uses the stored directory, so the download lands at the reported FilePath.
+                var filedirectory = _fileDirectory;
                 UnitySingleton<Downloader>.Instance.DownloadAndSave(_url, filedirectory, _fileName, complete => onComplete?.Invoke(FilePath), onError, onProgress, null);
             } else {
                 onComplete?.Invoke(FilePath);
