@@ -43,9 +43,8 @@ namespace Garroza.Tiptoi.BusinessLayer {
 
         public void GetOrLoadFile(OnComplete<string> onComplete, OnError onError, OnProgress onProgress = null, CancellationTokenSource cancel = null) {
             if (!IsLocal) {
-                // Uses the current language, while FilePath uses the language fixed at
-                // construction; both agree only if the language has not changed.
-                var filedirectory = Application.persistentDataPath + "/game_files/" + UnitySingleton<ManagerService>.Instance.Language + "/" + _id + "/" + _version + "/";
+                // Uses the directory fixed at construction, the same one FilePath uses.
+                var filedirectory = _fileDirectory;
                 UnitySingleton<Downloader>.Instance.DownloadAndSave(_url, filedirectory, _fileName, complete => onComplete?.Invoke(FilePath), onError, onProgress, cancel);
             } else {
                 onComplete?.Invoke(FilePath);
