@@ -18,6 +18,8 @@ namespace Garroza.Tiptoi.BusinessLayer
 		/// </summary>
 		private int CurrentUninstallIndex { get; set; }
 
+		private bool UninstallFailed { get; set; }
+
 		private Pen Pen { get; set; }
 
 		private Product ProductToDelete { get; set; }
@@ -92,26 +94,32 @@ namespace Garroza.Tiptoi.BusinessLayer
 		private IEnumerator UninstallClusters()
 		{
 			CurrentUninstallIndex = 0;
+			UninstallFailed = false;
 			ClustersToUninstall.ForEach(c => { UninstallCluster(c); });
 
-			// If any delete or uninstall reports an error, the counter never reaches the count and
-			// this loop keeps yielding, so OnComplete is never called.
-			while (CurrentUninstallIndex < ClustersToUninstall.Count)
+			// If any delete or uninstall reports an error, the loop stops and OnComplete is not
+			// called.
+			while (!UninstallFailed && CurrentUninstallIndex < ClustersToUninstall.Count)
 			{
 				yield return null;
 			}
 
-			Complete();
+			if (!UninstallFailed)
+			{
+				Complete();
+			}
 		}
 
 		private void UninstallCluster(GameFileCluster cluster)
 		{
+			OnError onClusterError = delegate { UninstallFailed = true; };
+			onClusterError += OnError;
 			// The local copy is deleted first; the pen file is removed only in that callback.
 			cluster.GameFile.DeleteLocalFile(deleted =>
 			{
 				UsbPenAccessor.Instance.UninstallProduct(cluster.GameFile.FileName,
-					OnFileUninstalled, OnError);
-			}, OnError);
+					OnFileUninstalled, onClusterError);
+			}, onClusterError);
 		}
 
 		private void OnFileUninstalled(string fileName)
