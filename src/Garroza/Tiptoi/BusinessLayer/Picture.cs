@@ -159,10 +159,8 @@ namespace Garroza.Tiptoi.BusinessLayer
 		{
 			if (!IsLocal)
 			{
-				// Built again from the current language instead of using _fileDirectory, so it may
-				// differ from ImagePath if the language changed after creation.
-				var directory = Application.persistentDataPath + "/images/"
-					+ ManagerService.Instance.Language + "/" + _dimension + "/";
+				// Uses the stored _fileDirectory, so the saved file matches ImagePath.
+				var directory = _fileDirectory;
 				Downloader.Instance.DownloadAndSave(Url, directory, _fileName, complete =>
 				{
 					
