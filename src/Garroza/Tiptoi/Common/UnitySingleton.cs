@@ -44,7 +44,7 @@ namespace Garroza.Tiptoi.Common
         /// </summary>
         public virtual void Awake()
         {
-            if (_instance == null)
+            if (_instance == null || _instance == this as T)
             {
                 _instance = this as T;
                 DontDestroyOnLoad(gameObject);
