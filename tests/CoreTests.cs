@@ -70,6 +70,11 @@ namespace Tests
             Assert.Equal(Language.DUTCH, read.Language);
             Assert.Equal(123, read.FirmwareVersion);
             Assert.True(read.IsInitialized);
+
+            // A log whose last field (the MCU) ends the file without padding is read the same.
+            var bytes = File.ReadAllBytes(files.Rev11Path);
+            File.WriteAllBytes(files.Rev11Path, bytes[..(Array.FindLastIndex(bytes, b => b != 0x00 && b != 0xFF) + 1)]);
+            Assert.Equal(Generation.REV11, PenLogFileReader.ReadFrom(files.Rev11Path).Generation);
         }
 
         [Fact]

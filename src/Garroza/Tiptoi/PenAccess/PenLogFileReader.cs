@@ -206,6 +206,11 @@ namespace Garroza.Tiptoi.PenAccess
                 }
             }
 
+            if (word.Length != 0)
+            {
+                words.Add(Encoding.UTF8.GetString(word));
+            }
+
             return words;
         }
     }
