@@ -716,6 +716,7 @@ namespace Garroza.Tiptoi.PenAccess
                 {
                     File.Delete(fileName);
                 }
+                onComplete?.Invoke(fileName);
             }
             catch (Exception e)
             {
@@ -828,6 +829,10 @@ namespace Garroza.Tiptoi.PenAccess
                     File.Copy(source, destination);
 
                     onComplete.Invoke(destination);
+                }
+                else if (generation == Generation.REV1)
+                {
+                    onComplete?.Invoke(string.Empty);
                 }
                 else
                 {
@@ -995,7 +1000,7 @@ namespace Garroza.Tiptoi.PenAccess
                         File.Delete(gmeFiles[i]);
                     }
                 }
-                else if ((languageEnum.ToString() != gmeLanguage) && !string.IsNullOrEmpty(gmeLanguage))
+                else if ((languageEnum.ToString() != gmeLanguage) && !(languageEnum == Language.ITALIAN && gmeLanguage == Italia) && !string.IsNullOrEmpty(gmeLanguage))
                 {
                     if (File.Exists(gmeFiles[i]))
                     {
@@ -1298,11 +1303,11 @@ namespace Garroza.Tiptoi.PenAccess
                         if (cancel == null || !cancel.IsCancellationRequested)
                         {
                             int chunkSize = Math.Min(chunkSizeDesired, buffer.Length - offset);
-                            // Each pass asks for the whole stream length at offset zero, while the
-                            // loop counter and the progress value advance by chunkSize. With a 3
+                            // Each pass reads at most chunkSize bytes at the current offset, and the
+                            // loop counter and the progress value advance by the bytes read. With a 3
                             // MB file and the default 1 MB chunk, progress is reported as 1/3, 2/3
                             // and then 1.
-                            await stream.ReadAsync(buffer, 0, (int) stream.Length);
+                            chunkSize = await stream.ReadAsync(buffer, offset, chunkSize);
                             offset += chunkSize;
                             onProgress?.Invoke((float) offset/buffer.Length);
                         }
