@@ -7,6 +7,7 @@ using Garroza.Tiptoi.UILayer;
 using UnityEngine;
 using Xunit;
 using PlayerProgram = Player.Program;
+using Language = Garroza.Tiptoi.Common.Language;
 
 namespace Tests
 {
@@ -172,6 +173,35 @@ namespace Tests
             Assert.Equal("Pen initialization completed", Text("Popup/_headlineTextMesh"));
             Assert.Equal("GERMAN\r\n", File.ReadAllText(OnPen("SupperLanguage.txt")));
             Assert.True(File.Exists(OnPen("Firmware2_GERMAN.upd")));
+        }
+
+        [Fact]
+        public void NewPenOfOneOtherLanguageSwitchesTheAppToThatLanguage()
+        {
+            Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
+            try
+            {
+                PlayerProgram.Start();
+                WaitShown("frButton");
+                Click("frButton");
+                Click("_okButton");
+                WaitShown("TrackingPopup/confirmButton");
+                Click("TrackingPopup/confirmButton");
+                RunUntil(IsNormal, 30);
+                // this generation runs German only
+                Plug("SOLO0001", "REV6", "uninitialized", "--fw-version", "10");
+                WaitShown("TwoButtonPopup/confirmButton", 30);
+                Assert.Equal("App must switch to pen language", Text("TwoButtonPopup/_headlineTextMesh"));
+                Click("TwoButtonPopup/confirmButton");
+                RunUntil(() => Shown("PopupCover/_activePopupContainer/Popup/_headlineTextMesh"), 60);
+                Assert.Equal("Pen initialization completed", Text("Popup/_headlineTextMesh"));
+                Assert.Equal(Language.GERMAN, ManagerService.Instance.Language);
+                Assert.Equal("GERMAN\r\n", File.ReadAllText(OnPen("SupperLanguage.txt")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
+            }
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Garroza.Tiptoi.UILayer.AppControl.Divisions {
 
         /// <summary>
         /// Entry point when a pen connects. Without a pen it goes through Cancel, which then
-        /// completes, so the caller's callback is not passed on in that case.
+        /// completes with the caller's callback.
         /// </summary>
         public void PerformStartupLanguageCheck(OnComplete onCompleted = null) {
             Debug.Log("AppControllerLanguageDivision.PerformStartupLanguageCheck()");
@@ -53,6 +53,7 @@ namespace Garroza.Tiptoi.UILayer.AppControl.Divisions {
                 StartChainOfLanguageChecks(onCompleted);
             }
             else {
+                _onCompleted = onCompleted;
                 Cancel();
             }
         }
@@ -229,7 +230,7 @@ namespace Garroza.Tiptoi.UILayer.AppControl.Divisions {
 
         void SwitchManagerToPenAndInitialize() {
             Debug.Log("AppControllerLanguageDivision.SwitchManagerToPenAndInitialize()");
-            SwitchManagerLanguage(CurrentPenLanguage, InitializePen);
+            SwitchManagerLanguage(PenController.CurrentPen.Get().SupportedLanguages[0], InitializePen);
         }
 
         void SwitchManagerToUserLanguageAndComplete() {
