@@ -356,7 +356,13 @@ namespace Garroza.Tiptoi.UILayer
         /// </summary>
         private IEnumerator FadeCurrentScreen(bool isFadeIn)
         {
-            CanvasGroup fadingGroup = _contentScreenByKind[_activeScreenKind].CanvasGroup;
+            ContentScreen fadingScreen = GetCurrentScreen();
+            if (fadingScreen == null)
+            {
+                yield break;
+            }
+
+            CanvasGroup fadingGroup = fadingScreen.CanvasGroup;
             yield return null;
 
             fadingGroup.alpha = isFadeIn ? 0 : 1;
@@ -546,6 +552,7 @@ namespace Garroza.Tiptoi.UILayer
                     if (_activeScreenKind != ContentScreenKind.None) onShowingCompleted?.Invoke();
                 });
 
+                if (_fadingCoroutine.IsPresent) StopCoroutine(_fadingCoroutine.Get());
                 _fadingCoroutine = Optional<Coroutine>.Of(StartCoroutine(FadeCurrentScreen(false)));
             } );
             
@@ -570,6 +577,7 @@ namespace Garroza.Tiptoi.UILayer
             // The fade-in and unblock happen even when the overlay is not shown.
             if (showActiveScreen)
             {
+                if (_fadingCoroutine.IsPresent) StopCoroutine(_fadingCoroutine.Get());
                 _fadingCoroutine = Optional<Coroutine>.Of(StartCoroutine(FadeCurrentScreen(true)));
                 _overlayInteractionBlocker.SetActive(false);
             }
@@ -583,7 +591,8 @@ namespace Garroza.Tiptoi.UILayer
                     targetOverlay.transform.SetParent(_inactiveOverlaysContainer);
                     // Looks up the screen of the current _activeScreenKind when the hide finishes,
                     // not when it was requested.
-                    _contentScreenByKind[_activeScreenKind].OnCoveringOverlayHidden();
+                    ContentScreen currentScreen = GetCurrentScreen();
+                    if (currentScreen != null) currentScreen.OnCoveringOverlayHidden();
                     AppController.Instance.NavigationDivision.OnOverlayHidden(targetOverlayKind);
                 });
             }
