@@ -109,7 +109,7 @@ namespace Garroza.Tiptoi.UILayer
         private void Layout()
         {
             // At most three waiting slots are shown, whatever the width.
-            this._currentItemCount = Mathf.Min(this.CalculateItemCount(), 3);
+            this._currentItemCount = Mathf.Clamp(this.CalculateItemCount(), 0, 3);
             this.PoolItems();
             this.LayoutItems();
             this.FeedItems();
