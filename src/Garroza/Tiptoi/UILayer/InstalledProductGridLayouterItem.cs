@@ -203,6 +203,8 @@ namespace Garroza.Tiptoi.UILayer
 
             _installButton.gameObject.SetActive(showInstallButton);
             _deleteButton.gameObject.SetActive(true);
+            _deleteButton.interactable = true;
+            _deleteButtonTextMesh.Color = TiptoiStyleManager.FontColorRed;
 
             _disabledLicenseElements.SetActive(false);
             _productNameElements.SetActive(true);
