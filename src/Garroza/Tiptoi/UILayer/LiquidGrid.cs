@@ -29,6 +29,8 @@ namespace Garroza.Tiptoi.UILayer
 
         float _maxScrollPosition;
 
+        int _dataCount;
+
         /// <summary>
         /// Call before anything else. The lists created here are used without null checks.
         /// </summary>
@@ -291,6 +293,16 @@ namespace Garroza.Tiptoi.UILayer
                 }
             }
 
+            if (oldDataIndex != _dataIndex)
+            {
+                // Long jumps place the tiles directly at the new first row; usedItems stays in row order.
+                LayoutItems();
+                foreach (T item in usedItems)
+                {
+                    item.AnchoredPosition = new Vector2(item.AnchoredPosition.x, item.AnchoredPosition.y - _dataIndex * ItemsMarginedHeigth);
+                }
+            }
+
             FeedDatasToItems();
         }
 
@@ -355,8 +367,9 @@ namespace Garroza.Tiptoi.UILayer
                 // The list object itself is stored. With the same count, only the shown tiles are
                 // refed and the scroll position stays. A different count rebuilds the grid and
                 // returns to the top.
-                bool refreshDisplay = value.Count != datas.Count;
+                bool refreshDisplay = value.Count != _dataCount;
                 datas = value;
+                _dataCount = value.Count;
 
                 if (refreshDisplay)
                 {
