@@ -138,9 +138,8 @@ namespace Garroza.Tiptoi.UILayer
 					continue;
 				}
 
-				// Runs over this row's cells, so a row with more cells than the header would index
-				// past the languages array.
-				for(int j = COLUMN_FIRST_LANGUAGE; j < values.Length; j++){
+				// Runs over this row's cells, stopping at the last header column.
+				for(int j = COLUMN_FIRST_LANGUAGE; j < Math.Min(values.Length, languages.Length); j++){
 					string language = languages[j].Trim();
 					string value = values[j].Trim();
 					if(String.IsNullOrEmpty(value)){
@@ -153,7 +152,7 @@ namespace Garroza.Tiptoi.UILayer
 					string doubleQuote = "\"";
 					// Strips outer quotes as written by spreadsheet export, then turns doubled
 					// quotes into single ones.
-					if (value.StartsWith (doubleQuote + doubleQuote)
+					if (value.Length >= 4 && value.StartsWith (doubleQuote + doubleQuote)
 					    && value.EndsWith (doubleQuote + doubleQuote)) {
 						value = value.Substring (2, value.Length - 4);
 					} else if (value.StartsWith (doubleQuote)
