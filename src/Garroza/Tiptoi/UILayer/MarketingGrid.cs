@@ -269,9 +269,9 @@ public class MarketingGrid : UIElement, IProductAnimatorSource {
 	}
 	
 	public RectTransform GetProductAnimatorSource (Product product) {
-		// Throws when no used item shows the product, because FirstOrDefault yields null before
-		// the transform is read.
-		return _usedItems.Where(x => x.Data.Product.IsPresent && x.Data.Product.Get().Id == product.Id).FirstOrDefault().transform as RectTransform;
+		// Returns null when no used item shows the product.
+		MarketingGridItem item = _usedItems.Where(x => x.Data.Product.IsPresent && x.Data.Product.Get().Id == product.Id).FirstOrDefault();
+		return item != null ? item.transform as RectTransform : null;
 	}
 
 	public RectTransform GetLicenseAnimatorSource (AudioContentLicense license) { return null; }
