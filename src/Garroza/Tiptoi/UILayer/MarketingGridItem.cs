@@ -180,10 +180,15 @@ namespace Garroza.Tiptoi.UILayer
         }
 
         /// <summary>
-        /// Expects Data.Product to be present, since Get is called unconditionally.
+        /// Falls back to the link appearance when Data.Product is empty.
         /// </summary>
         private void AppearAsProduct()
         {
+            if (!Data.Product.IsPresent)
+            {
+                AppearAsLink();
+                return;
+            }
             string titleText = TiptoiStyleManager.GetProductNameWithoutTiptoi(Data.Product.Get().Name);
             // The limit scales with width. Example: limit 30 at width 200, current width 150 gives
             // 22 characters. Below 3 the Substring length goes negative and throws.
