@@ -255,9 +255,8 @@ namespace Garroza.Tiptoi.UILayer
             }
             else if (IsSSLException(exception))
             {
-                // The completion callback is not passed on for SSL errors, so callers waiting on
-                // it are not continued.
-                ShowSSLErrorPopup();
+                // The completion callback is passed on for SSL errors as for the others.
+                ShowSSLErrorPopup(onPopupCompleted);
             }
             else if (IsNotEnoughDiskSpaceException(exception))
             {
