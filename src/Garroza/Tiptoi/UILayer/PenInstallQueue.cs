@@ -115,7 +115,10 @@ namespace Garroza.Tiptoi.UILayer
 
 		private void OnUninstallComplete(AudioProduct audioProduct)
 		{
-			_isInstalling = false;
+			if (audioProduct == CurrentAudio)
+			{
+				_isInstalling = false;
+			}
 			_onUninstallCompleteCallback(audioProduct);
 			// Removes the head only if it is still the completed audiobook. It may already have
 			// been cancelled and removed.
