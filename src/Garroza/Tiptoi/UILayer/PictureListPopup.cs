@@ -42,7 +42,7 @@ namespace Garroza.Tiptoi.UILayer
             float additionalShift = additionalTextVisible ? _imagesDistance / 2f : 0;
 
             // With 5 pictures, 3 slots and a spacing of 100, the width is 300 and the shift is 50.
-            // The images sit at -150, -50 and 50, and the counter at 50.
+            // The images sit at -150, -50 and 50, and the counter at 150.
             float totalImagesWidth = (Mathf.Min(_images.Length, picturesCount) * _imagesDistance);
             for (int i = 0; i < _images.Length; ++i)
             {
@@ -60,7 +60,7 @@ namespace Garroza.Tiptoi.UILayer
             }
 
             _additionalCounterTransform.gameObject.SetActive(additionalTextVisible);
-            _additionalCounterTextMesh.RectTransform.anchoredPosition = new Vector2((totalImagesWidth / 2f) - _imagesDistance - additionalShift, 0);
+            _additionalCounterTextMesh.RectTransform.anchoredPosition = new Vector2((totalImagesWidth / 2f) + _imagesDistance / 2f - additionalShift, 0);
             string moreMessageKey = additionalCount == 1 ? "popup_picture_list_more_singular" : "popup_picture_list_more_plural";
             // The counter text is set even when it is hidden. It shows the count of pictures
             // beyond the slots, which can be negative when there are fewer pictures than slots.
