@@ -164,7 +164,7 @@ namespace Garroza.Tiptoi.UILayer
             var request = UnityWebRequestTexture.GetTexture(formattedFilePath);
             yield return request.SendWebRequest();
 
-            var texture = DownloadHandlerTexture.GetContent(request);
+            var texture = request.isNetworkError || request.isHttpError ? null : DownloadHandlerTexture.GetContent(request);
             
             if (TextureDownloadWasSuccessful(request, texture))
             {
