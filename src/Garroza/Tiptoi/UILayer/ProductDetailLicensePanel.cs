@@ -61,7 +61,7 @@ namespace Garroza.Tiptoi.UILayer
                 Garroza.Tiptoi.BusinessLayer.AudioProduct currentAudioProduct = CatalogManager.Instance.Accessor.GetAudio(data.Id);
                 // When the product is already on the current pen, the count is shown whenever more
                 // than one licence exists, even if every one is used.
-                if (TiptoiServices.CurrentPen.Get().InstalledAudioProducts.Contains(currentAudioProduct))
+                if (TiptoiServices.CurrentPen.IsPresent && TiptoiServices.CurrentPen.Get().InstalledAudioProducts.Contains(currentAudioProduct))
                 {
                     if (containedLicenses.Count > 1)
                     {
