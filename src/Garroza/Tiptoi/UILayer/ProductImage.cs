@@ -33,6 +33,11 @@ namespace Garroza.Tiptoi.UILayer
 			// showing and starts no load.
 			set
             {
+                if (_image != null && _imageIsBeingLoaded)
+                {
+                    PictureLoadingManager.instance.RemoveRequest(this, _image);
+                }
+                _imageIsBeingLoaded = false;
                 _image = value;
 
                 _placeholderImage.SetActive(true);
