@@ -77,6 +77,7 @@ namespace Garroza.Tiptoi.UILayer
             if (_currentlyIndexingCatalog != null)
             {
                 Debug.LogError("Forbidden: Trying to initiate index while another indexing process is being executed.");
+                return;
             }
 
             // Clears old index files first, so no stale documents survive a rebuild.
