@@ -124,9 +124,8 @@ namespace Garroza.Tiptoi.UILayer
 			}
 			else
 			{
-				// If the displayed list is still the same object as a fed or cached list, this
-				// Clear empties that list too.
-				_displayedSearchResults.Clear();
+				// A new empty list, so that fed or cached lists are left untouched.
+				_displayedSearchResults = new List<ProductLiquidGridItemData>();
 			}
 			_liquidGrid.Datas = _displayedSearchResults;
 			DisplaySummaryText();
