@@ -80,7 +80,7 @@ namespace Garroza.Tiptoi.UILayer
             // If these images for some reason are provided in a non-square ratio, we need to re-align the image
             // to the top-border
 
-            if (sprite.texture.width > sprite.texture.height)
+            if (sprite.textureRect.width > sprite.textureRect.height)
             {
                 // Landscape textures are shifted so their top edge lines up with the frame.
                 AlignToTopBorder(_mainImage);

@@ -43,11 +43,11 @@ namespace Garroza.Tiptoi.UILayer
 
         private float GetLargestDimensionInPixels(Sprite sprite)
         {
-            float sizeInPixels = sprite.texture.width;
+            float sizeInPixels = sprite.textureRect.width;
 
-            if (sprite.texture.height > sizeInPixels)
+            if (sprite.textureRect.height > sizeInPixels)
             {
-                sizeInPixels = sprite.texture.height;
+                sizeInPixels = sprite.textureRect.height;
             }
 
             return sizeInPixels;
