@@ -75,7 +75,7 @@ namespace Garroza.Tiptoi.UILayer
 
         public virtual void PlayCancelAnimation(OnAnimationCompleted onCompleted = null)
         {
-            ((Component)this.cancelButton).gameObject.SetActive(false);
+            this.cancelButton.gameObject.SetActive(false);
             // The callback fires after the clip's length in real time, whether or not the animator
             // has actually finished.
             this.PlayAnimation("Cancel", this._cancelAnimationClip.length, onCompleted);
@@ -93,7 +93,7 @@ namespace Garroza.Tiptoi.UILayer
                 // Stopping coroutines drops the completion callback of any earlier animation, so
                 // an interrupted cancel never reports completion.
                 base.StopAllCoroutines();
-                ((Component)this.cancelButton).gameObject.SetActive(false);
+                this.cancelButton.gameObject.SetActive(false);
                 // Triggers left over from an earlier call are cleared, so only the new trigger can
                 // fire.
                 this.ResetTriggers();
@@ -129,12 +129,12 @@ namespace Garroza.Tiptoi.UILayer
                 // PlayAnimation hides the cancel button, so it is shown again only after the idle
                 // animation starts.
                 this.PlayIdleAnimation();
-                ((Component)this.cancelButton).gameObject.SetActive(true);
+                this.cancelButton.gameObject.SetActive(true);
                 this._productImage.Image = itemData.Picture;
             }
             else
             {
-                ((Component)this.cancelButton).gameObject.SetActive(false);
+                this.cancelButton.gameObject.SetActive(false);
                 this.PlayAnimation("Reset", 0f, null);
             }
         }
@@ -162,7 +162,7 @@ namespace Garroza.Tiptoi.UILayer
             // here shows it.
             this._content.SetActive(false);
             this._productImage.ShadowFrameEnabled = true;
-            this.Animator = ((Component)this).gameObject.GetComponent<Animator>();
+            this.Animator = this.gameObject.GetComponent<Animator>();
         }
 
         public void Localize()

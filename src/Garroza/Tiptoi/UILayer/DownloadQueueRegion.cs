@@ -121,7 +121,7 @@ namespace Garroza.Tiptoi.UILayer
             // count excludes the current item.
             bool hasPending = this._currentItemCount < (this._datas.Count - 1);
             this._pendingTextMesh.Text = ((this._datas.Count - this._currentItemCount) - 1).ToString();
-            ((Component) this._pendingTransform).gameObject.SetActive(hasPending);
+            this._pendingTransform.gameObject.SetActive(hasPending);
             // Slots run leftwards from the container's origin, centred on half an item width.
             float startX = -this._itemWidth / 2f;
             for (int i = 0; i < this._currentItemCount; i++)
@@ -219,7 +219,7 @@ namespace Garroza.Tiptoi.UILayer
                 {
                     // The pool only grows. Items are created once and moved between containers,
                     // and none are destroyed.
-                    DownloadQueueItem item = GameObjectUtils.InstantiateFromPrefabAndGetComponent<DownloadQueueItem>(this._downloadQueueItemPrefab, (Transform) this._unusedItemsContainer, false, "QueueItem" + i);
+                    DownloadQueueItem item = GameObjectUtils.InstantiateFromPrefabAndGetComponent<DownloadQueueItem>(this._downloadQueueItemPrefab, this._unusedItemsContainer, false, "QueueItem" + i);
                     item.Wake(new Action<DownloadQueueItemData>(this.OnItemCancelButtonClick));
                     item.Localize();
                     this._unusedItems.Add(item);
