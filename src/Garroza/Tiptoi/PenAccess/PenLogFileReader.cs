@@ -74,8 +74,8 @@ namespace Garroza.Tiptoi.PenAccess
             bool FwVersionStartsWith(int number) => int.Parse(firmwareDescriptor[0].ToString()).Equals(number);
             bool FwVersionThirdLetterIs(char letter) => firmwareDescriptor[2].Equals(letter);
 
-            if (mcu == "3201") return Generation.REV1;
-            if (mcu == "3202N")
+            if (mcu == PenLogFile.MCU3201) return Generation.REV1;
+            if (mcu == PenLogFile.MCU3202N)
             {
                 // Skipping the first two characters means "MT" counts only when it appears from
                 // index 2 onward.
@@ -83,7 +83,7 @@ namespace Garroza.Tiptoi.PenAccess
                     ? Generation.REV3 
                     : Generation.REV2;
             }
-            if (mcu == "3203L")
+            if (mcu == PenLogFile.MCU3203L)
             {
                 // With firmware starting "2" or "3", an uninitialized language splits otherwise
                 // identical descriptors into different revisions.
@@ -103,7 +103,7 @@ namespace Garroza.Tiptoi.PenAccess
                     if (FwVersionThirdLetterIs('E')) return Generation.REV10;
                 }
             }
-            if (mcu == "3205L" && FwVersionStartsWith(6) && FwVersionThirdLetterIs('E'))
+            if (mcu == PenLogFile.MCU3205L && FwVersionStartsWith(6) && FwVersionThirdLetterIs('E'))
                 return Generation.REV12;
 
             // Reached for any mcu not listed, and also for a "3203L" descriptor whose first digit
@@ -134,7 +134,7 @@ namespace Garroza.Tiptoi.PenAccess
                     }
                 }
             }
-            else if (mcu == "3201")
+            else if (mcu == PenLogFile.MCU3201)
             {
                 language = Language.GERMAN;
             }
@@ -159,7 +159,7 @@ namespace Garroza.Tiptoi.PenAccess
             }
             catch (InvalidOperationException)
             {
-                return "3201";
+                return PenLogFile.MCU3201;
             }
         }
 
