@@ -178,30 +178,16 @@ namespace Tests
         [Fact]
         public void NewPenOfOneOtherLanguageSwitchesTheAppToThatLanguage()
         {
-            Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
-            try
-            {
-                PlayerProgram.Start();
-                WaitShown("frButton");
-                Click("frButton");
-                Click("_okButton");
-                WaitShown("TrackingPopup/confirmButton");
-                Click("TrackingPopup/confirmButton");
-                RunUntil(IsNormal, 30);
-                // this generation runs German only
-                Plug("SOLO0001", "REV6", "uninitialized", "--fw-version", "10");
-                WaitShown("TwoButtonPopup/confirmButton", 30);
-                Assert.Equal("App must switch to pen language", Text("TwoButtonPopup/_headlineTextMesh"));
-                Click("TwoButtonPopup/confirmButton");
-                RunUntil(() => Shown("PopupCover/_activePopupContainer/Popup/_headlineTextMesh"), 60);
-                Assert.Equal("Pen initialization completed", Text("Popup/_headlineTextMesh"));
-                Assert.Equal(Language.GERMAN, ManagerService.Instance.Language);
-                Assert.Equal("GERMAN\r\n", File.ReadAllText(OnPen("SupperLanguage.txt")));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
-            }
+            BootInFrench();
+            // this generation runs German only
+            Plug("SOLO0001", "REV6", "uninitialized", "--fw-version", "10");
+            WaitShown("TwoButtonPopup/confirmButton", 30);
+            Assert.Equal("App must switch to pen language", Text("TwoButtonPopup/_headlineTextMesh"));
+            Click("TwoButtonPopup/confirmButton");
+            RunUntil(() => Shown("PopupCover/_activePopupContainer/Popup/_headlineTextMesh"), 60);
+            Assert.Equal("Pen initialization completed", Text("Popup/_headlineTextMesh"));
+            Assert.Equal(Language.GERMAN, ManagerService.Instance.Language);
+            Assert.Equal("GERMAN\r\n", File.ReadAllText(OnPen("SupperLanguage.txt")));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Garroza.Tiptoi.BusinessLayer;
 using Garroza.Tiptoi.PenAccess;
@@ -40,6 +41,27 @@ namespace Tests
         protected static void Boot()
         {
             PlayerProgram.Start();
+            WaitShown("TrackingPopup/confirmButton");
+            Click("TrackingPopup/confirmButton");
+            RunUntil(IsNormal, 30);
+            WaitShown("_activeScreenContainer/DownloadScreen");
+        }
+
+        /// <summary>Boots as <see cref="Boot"/> on a French system, choosing French on the first start.</summary>
+        protected static void BootInFrench()
+        {
+            Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
+            try
+            {
+                PlayerProgram.Start();
+                WaitShown("frButton");
+                Click("frButton");
+                Click("_okButton");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
+            }
             WaitShown("TrackingPopup/confirmButton");
             Click("TrackingPopup/confirmButton");
             RunUntil(IsNormal, 30);

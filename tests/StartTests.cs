@@ -1,4 +1,3 @@
-using System;
 using Garroza.Tiptoi.BusinessLayer;
 using Xunit;
 using Language = Garroza.Tiptoi.Common.Language;
@@ -10,28 +9,13 @@ namespace Tests
         [Fact]
         public void FirstStartAsksLanguageAndConsentThenBootsToTheMainScreen()
         {
-            Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
-            try
-            {
-                Player.Program.Start();
-                WaitShown("frButton");
-                Click("frButton");
-                Click("_okButton");
-                WaitShown("TrackingPopup/confirmButton");
-                Click("TrackingPopup/confirmButton");
-                RunUntil(IsNormal, 30);
-                WaitShown("_activeScreenContainer/DownloadScreen");
+            BootInFrench();
 
-                var screen = Player.Program.Describe();
-                Assert.Contains("FrameHeader/PenStateRegion", screen);
-                Assert.Contains("NavigationBar/NavigationBarButton", screen);
-                Assert.DoesNotContain("LanguageSelection", screen);
-                Assert.Equal(Language.FRENCH, ManagerService.Instance.Language);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
-            }
+            var screen = Player.Program.Describe();
+            Assert.Contains("FrameHeader/PenStateRegion", screen);
+            Assert.Contains("NavigationBar/NavigationBarButton", screen);
+            Assert.DoesNotContain("LanguageSelection", screen);
+            Assert.Equal(Language.FRENCH, ManagerService.Instance.Language);
         }
     }
 }
