@@ -53,6 +53,17 @@ namespace Tests
 
         private static void Pause(float seconds = 1) => UnityEngine.Engine.RunUntil(() => false, seconds);
 
+        /// <summary>Opens the detail overlay of the catalog's tile that shows the title and clicks its install button.</summary>
+        private static void InstallFromCatalogDetail(string title)
+        {
+            Navigate(2);
+            Until(() => Shown("_activeScreenContainer/CatalogScreen"));
+            ClickTile(title);
+            Until(() => Shown(Install));
+            Pause();
+            Click(Install);
+        }
+
         /// <summary>Runs the job (given the pen's folder) with a REV4 pen plugged and the app started; the pen goes after.</summary>
         private static void WithPen(string serial, Action<string> job, params string[] games)
         {
@@ -179,12 +190,7 @@ namespace Tests
         {
             WithPen("BROWSE01", mount =>
             {
-                Navigate(2);
-                Until(() => Shown("_activeScreenContainer/CatalogScreen"));
-                ClickTile("Reise um die Welt");
-                Until(() => Shown(Install));
-                Pause();
-                Click(Install);
+                InstallFromCatalogDetail("Reise um die Welt");
                 // the download queue shows the item, then the game is on the pen
                 Until(() => Shown("DownloadQueueRegion/_currentItem/cancelButton") || File.Exists(Path.Combine(mount, "Weltreise.gme")));
                 Until(() => File.Exists(Path.Combine(mount, "Weltreise.gme")), 30);
@@ -269,12 +275,7 @@ namespace Tests
             Assert.Empty(TextsUnder("SearchResultGrid").Skip(1));
 
             // with no pen, an install downloads to the computer and says so
-            Navigate(2);
-            Until(() => Shown("_activeScreenContainer/CatalogScreen"));
-            ClickTile("Zahlen-Puzzle");
-            Until(() => Shown(Install));
-            Pause();
-            Click(Install);
+            InstallFromCatalogDetail("Zahlen-Puzzle");
             Until(() => Shown("PCDownloadPopup/_button"));
             var file = Path.Combine(DataPath, "game_files", "GERMAN", "1003", "20250110", "ZahlenPuzzle.gme");
             Until(() => File.Exists(file), 30);

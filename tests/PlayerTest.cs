@@ -41,10 +41,7 @@ namespace Tests
         protected static void Boot()
         {
             PlayerProgram.Start();
-            WaitShown("TrackingPopup/confirmButton");
-            Click("TrackingPopup/confirmButton");
-            RunUntil(IsNormal, 30);
-            WaitShown("_activeScreenContainer/DownloadScreen");
+            ConsentAndWaitForTheMainScreen();
         }
 
         /// <summary>Boots as <see cref="Boot"/> on a French system, choosing French on the first start.</summary>
@@ -62,6 +59,11 @@ namespace Tests
             {
                 Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
             }
+            ConsentAndWaitForTheMainScreen();
+        }
+
+        private static void ConsentAndWaitForTheMainScreen()
+        {
             WaitShown("TrackingPopup/confirmButton");
             Click("TrackingPopup/confirmButton");
             RunUntil(IsNormal, 30);
