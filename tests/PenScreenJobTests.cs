@@ -19,6 +19,9 @@ namespace Tests
     {
         private const string Mount = "/mnt/penscreen-pen";
         private readonly FileStream _machineLock = TakeMachineLock();
+        private readonly BackendFixture _fixture;
+
+        public PenScreenJobTests(BackendFixture fixture) => _fixture = fixture;
 
         // ---------------------------------------------------------------- jobs
 
@@ -129,13 +132,14 @@ namespace Tests
         public void PenStartupUpdatesFirmwareByAskingOrAutomatically()
         {
             BootAndCloseWelcome();
-            Plug("STRT0001", "REV4", "GERMAN", "--fw-version", "10");
+            // an audio pen
+            Plug("STRT0001", "REV5", "GERMAN", "--fw-version", "10");
             WaitShown("TwoButtonPopup/confirmButton", 30);
             Assert.Equal("Pen update firmware", Text("TwoButtonPopup/_headlineTextMesh"));
             Click("TwoButtonPopup/confirmButton");
             RunUntil(() => Shown("PopupCover/_activePopupContainer/Popup/_headlineTextMesh"), 30);
             Assert.Equal("Pen firmware update is complete", Text("Popup/_headlineTextMesh"));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "stubs/Backend/data/files/firmware/REV4/Firmware2_GERMAN.upd")), File.ReadAllBytes(OnPen("Firmware2_GERMAN.upd")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "stubs/Backend/data/files/firmware/REV5/Firmware2_GERMAN.upd")), File.ReadAllBytes(OnPen("Firmware2_GERMAN.upd")));
             Unplug();
             RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Not connected" && !Shown("Popup/_headlineTextMesh"), 30);
 
@@ -188,6 +192,33 @@ namespace Tests
             Assert.Equal("Pen initialization completed", Text("Popup/_headlineTextMesh"));
             Assert.Equal(Language.GERMAN, ManagerService.Instance.Language);
             Assert.Equal("GERMAN\r\n", File.ReadAllText(OnPen("SupperLanguage.txt")));
+        }
+
+        [Fact]
+        public void AudioPenStartsUpShowsTheAudioScreenAndIsRegisteredToTheUser()
+        {
+            BootAndCloseWelcome();
+            var mail = $"audio-{Guid.NewGuid():N}@example.org";
+            var registered = false;
+            UserService.Instance.RegisterUser(new UserRegistration { Mail = mail, Name = "Anna", Lastname = "Muster", Gender = "female" }, user => registered = true, error => throw error);
+            RunUntil(() => registered);
+            Click("UserHubRegion/_loginButton/button");
+            WaitShown("AccountWelcomeDisplay/_loginButton");
+            Click("AccountWelcomeDisplay/_loginButton");
+            Type("LoginDisplay/_emailInputField", mail);
+            Type("LoginDisplay/_passwordInputField", BackendProcess.DefaultPassword);
+            Click("LoginDisplay/_loginButton");
+            RunUntil(() => TiptoiServices.CurrentUser.IsPresent);
+
+            // the pen reports no language: the startup check completes without asking
+            Plug("AUDI0001", "REV5", "GERMAN");
+            RunUntil(() => Text("PenStateRegion/_connectionTextMesh") == "Connected", 30);
+            Assert.False(Shown("ThreeButtonPopup"));
+            Click("NavigationBar/NavigationBarButton#3");
+            WaitShown("_activeScreenContainer/AudioScreen");
+            foreach (var audio in ManagerService.Instance.Catalog.Get().Audios)
+                Assert.Contains("/AudioScreen/", Tile(audio.Name));
+            RunUntil(() => _fixture.Backend.Requests.Contains("POST /api/v2/pen -> 200"), 15);
         }
 
         [Fact]

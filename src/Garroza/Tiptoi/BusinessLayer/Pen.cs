@@ -647,7 +647,7 @@ namespace Garroza.Tiptoi.BusinessLayer {
 			var toInstall = config.Firmwares
 				.First(fw => fw.PenGeneration == _generation && _firmwareVersion != fw.Version);
 			toInstall.GetOrLoadFile(path => {
-				UsbPenAccessor.Instance.InstallFirmware(path, toInstall.Checksum, _language, _generation, complete => {
+				UsbPenAccessor.Instance.InstallFirmware(path, toInstall.Checksum, ManagerService.Instance.Language, _generation, complete => {
 					result = Optional<Firmware>.Of(toInstall);
 				}, onError, onProgress);
 			}, onError);

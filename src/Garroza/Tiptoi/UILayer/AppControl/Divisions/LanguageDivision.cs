@@ -157,7 +157,7 @@ namespace Garroza.Tiptoi.UILayer.AppControl.Divisions {
                 // On a startup check, an initialized pen whose language the manager can't match
                 // forces the manager onto the pen's language; the only button is that switch.
                 if (PenSupportsLanguage(CurrentManagerLanguage)) {
-                    if (CurrentPenLanguage != CurrentManagerLanguage) {
+                    if (CurrentPenLanguage != LanguageEnum.UNINITIALIZED && CurrentPenLanguage != CurrentManagerLanguage) {
                         // Three choices: follow the pen, switch the pen to the manager language,
                         // or cancel, which asks the user to unplug the pen.
                         MainUI.Instance.ShowPopup(new ThreeButtonPopupData(
