@@ -411,46 +411,6 @@ namespace Tests
             Start();
         }
 
-        /// <summary>Starts a job and runs frames until it reports; fails the test on an error.</summary>
-        private static T Run<T>(Action<OnComplete<T>, OnError> job, float seconds = 20)
-        {
-            var (done, result, error) = Report(job, seconds);
-            Assert.True(done, "the job did not finish");
-            Assert.True(error == null, "the job failed: " + error);
-            return result;
-        }
-
-        /// <summary>Starts a job that must fail and returns its error.</summary>
-        private static Exception Fails<T>(Action<OnComplete<T>, OnError> job, float seconds = 20)
-        {
-            var (done, _, error) = Report(job, seconds);
-            Assert.True(done, "the job did not finish");
-            Assert.True(error != null, "the job did not fail");
-            return error;
-        }
-
-        private static (bool, T, Exception) Report<T>(Action<OnComplete<T>, OnError> job, float seconds)
-        {
-            var done = false;
-            var result = default(T);
-            Exception error = null;
-            job(r => { result = r; done = true; }, e => { error = e; done = true; });
-            Engine.RunUntil(() => done, seconds);
-            return (done, result, error);
-        }
-
-        private static UserRegistration Registration(string mail) =>
-            new UserRegistration { Mail = mail, Name = "Anna", Lastname = "Berg", Gender = "f", RegisterForNewsletter = false };
-
-        private static string NewMail() => $"user-{Guid.NewGuid():N}@example.org";
-
-        private static string RegisterNewUser()
-        {
-            var mail = NewMail();
-            Run<User>((ok, err) => UserService.Instance.RegisterUser(Registration(mail), ok, err));
-            return mail;
-        }
-
         private static User Login(string mail, string password = BackendProcess.DefaultPassword, bool remember = true) =>
             Run<User>((ok, err) => UserService.Instance.Login(mail, password, ok, err, null, remember));
 

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using Garroza.Tiptoi.BusinessLayer;
+using Garroza.Tiptoi.Common;
 using UnityEngine;
 using Xunit;
 
@@ -79,6 +81,42 @@ namespace Tests
         protected static void RunUntil(Func<bool> condition, float seconds = 10)
         {
             Assert.True(Engine.RunUntil(condition, seconds), "timed out waiting for the engine");
+        }
+
+        /// <summary>Starts a job and runs frames until it completes; fails on its error.</summary>
+        protected static T Run<T>(Action<OnComplete<T>, OnError> job, float seconds = 20)
+        {
+            var done = false;
+            T result = default;
+            Exception error = null;
+            job(r => { result = r; done = true; }, e => error ??= e);
+            RunUntil(() => done || error != null, seconds);
+            Assert.True(error == null, "job failed: " + error);
+            return result;
+        }
+
+        /// <summary>Starts a job that must fail and returns its error.</summary>
+        protected static Exception Fails<T>(Action<OnComplete<T>, OnError> job, float seconds = 20)
+        {
+            var done = false;
+            Exception error = null;
+            job(r => done = true, e => error ??= e);
+            RunUntil(() => done || error != null, seconds);
+            Assert.False(done, "job completed but should have failed");
+            return error;
+        }
+
+        protected static UserRegistration Registration(string mail) =>
+            new UserRegistration { Mail = mail, Name = "Anna", Lastname = "Berg", Gender = "f", RegisterForNewsletter = false };
+
+        protected static string NewMail() => $"user-{Guid.NewGuid():N}@example.org";
+
+        /// <summary>Registers a new user at the backend stand-in (not logged in) and returns the mail address.</summary>
+        protected static string RegisterNewUser()
+        {
+            var mail = NewMail();
+            Run<User>((ok, err) => UserService.Instance.RegisterUser(Registration(mail), ok, err));
+            return mail;
         }
 
         public virtual void Dispose()

@@ -198,10 +198,7 @@ namespace Tests
         public void AudioPenStartsUpShowsTheAudioScreenAndIsRegisteredToTheUser()
         {
             BootAndCloseWelcome();
-            var mail = $"audio-{Guid.NewGuid():N}@example.org";
-            var registered = false;
-            UserService.Instance.RegisterUser(new UserRegistration { Mail = mail, Name = "Anna", Lastname = "Muster", Gender = "female" }, user => registered = true, error => throw error);
-            RunUntil(() => registered);
+            var mail = RegisterNewUser();
             Click("UserHubRegion/_loginButton/button");
             WaitShown("AccountWelcomeDisplay/_loginButton");
             Click("AccountWelcomeDisplay/_loginButton");
