@@ -169,12 +169,11 @@ namespace Garroza.Tiptoi.UILayer
 
 		/// <summary>
 		/// Removes the head only if it matches the finished product. Otherwise, for example after
-		/// CancelAndRemoveAll, the queue is left alone and the callback receives null.
+		/// CancelAndRemoveAll, the queue and a newer running job are left alone and the callback
+		/// receives null.
 		/// </summary>
 		void OnProductItemComplete(Product product)
 		{
-			_isInstalling = false;
-
             InstallQueueItem progressItem = null;
 			if (_itemQueue.Count > 0)
 			{
@@ -183,6 +182,7 @@ namespace Garroza.Tiptoi.UILayer
 				{
                     progressItem = item;
 				    _itemQueue.Remove(item);
+				    _isInstalling = false;
 				}
 			}
 
@@ -194,8 +194,6 @@ namespace Garroza.Tiptoi.UILayer
 
         void OnAudioItemComplete(AudioProduct audioProduct)
         {
-            _isInstalling = false;
-
             InstallQueueItem progressItem = null;
             if (_itemQueue.Count > 0)
             {
@@ -204,6 +202,7 @@ namespace Garroza.Tiptoi.UILayer
                 {
                     progressItem = item;
                     _itemQueue.Remove(item);
+                    _isInstalling = false;
                 }
             }
 
